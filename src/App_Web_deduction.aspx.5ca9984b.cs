@@ -4,12 +4,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Jalsano.TDS.Facade;
 using Jalsano.TDS.BusinessObjects;
-using Jalsano.TDS.BusinessObjects.Company;
 using Jalsano.WebLicense;
 using System.Drawing;
-using Jalsano.Security;
 using ADODB;
 
 
@@ -260,6 +257,12 @@ public partial class Deduction_Deduction : BasePage, ICallbackEventHandler
 		protected global::System.Web.UI.WebControls.HiddenField hdnIsSYNORO;
 		
 		protected global::System.Web.UI.WebControls.HiddenField hdnIsFENNORIX;
+		
+		protected global::System.Web.UI.WebControls.HiddenField hdnIsSBP;
+		
+		protected global::System.Web.UI.WebControls.HiddenField hdnIsUBI;
+		
+		protected global::System.Web.UI.WebControls.HiddenField hdnIsCBI;
 		
 		protected global::System.Web.UI.WebControls.HiddenField hdnIsBranchAdmin;
 		

@@ -11,16 +11,12 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Security.Policy;
-using Jalsano.TDS.BusinessObjects.Company;
-using Jalsano.Security.BusinessLayer.Facade;
-using Jalsano.TDS.BusinessLayer;
 using UiControls = System.Web.UI.WebControls;
 using System.IO;
 using ExcelData = Microsoft.Office.Interop.Excel;
 using System.Text;
 using System.Web.UI;
 using System.Messaging;
-using Jalsano.TDS.BusinessLayer.Facade.ProcessorFacade;
 
 public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEventHandler
 {
@@ -45,8 +41,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
     private static int ST27QBranchID = 0;
     private static int VendorBranchID = 0;
 
-    FormType _formType = FormType.S24Q;
-    Quarter _quarter = Quarter.First;
+    FormType _formType = FormType.Form24;
+    Quarter _quarter = Quarter.Quarter1;
 
     /// <summary>
     /// Total Row Count
@@ -149,9 +145,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         AdditionalAcInfo.Visible = false;
         SubAdditionalAcInfo.Visible = false;
         rowAccNo.Visible = false;
-        lblSearchPaidDate.Text = _formType == FormType.S27EQ ? "Received/Debited Date" : "Paid/Credited Date";
-        lblSearchDeducted.Text = _formType == FormType.S27EQ ? "Tax Collected" : "Tax Deducted Amount";
-        lblSearchDeductedDate.Text = _formType == FormType.S27EQ ? "Tax Collected Date" : "Tax Deducted Date";
+        lblSearchPaidDate.Text = _formType == FormType.Form27E ? "Received/Debited Date" : "Paid/Credited Date";
+        lblSearchDeducted.Text = _formType == FormType.Form27E ? "Tax Collected" : "Tax Deducted Amount";
+        lblSearchDeductedDate.Text = _formType == FormType.Form27E ? "Tax Collected Date" : "Tax Deducted Date";
         CheckLicenseForIB();
 
         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "CalculateValues", "CalculateValues();", true);
@@ -248,7 +244,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         LoadSection();
         // For S27Q, the branch override used for the ST27Q branch is dropped after the reload,
         // together with its search text.
-        if (_formType == FormType.S27Q && hoBranchID == ST27QBranchID)
+        if (_formType == FormType.Form27 && hoBranchID == ST27QBranchID)
         {
             hoBranchID = 0;
             txtSearchRTBranchCode.Text = "";
@@ -329,7 +325,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         hdnSectionIDs.Value = string.Empty;
         txtPANRefNo.Text = string.Empty;
         // The section dropdown is reset for every form except S24Q.
-        if (_formType != FormType.S24Q)
+        if (_formType != FormType.Form24)
         {
             ddlSearchSection.SelectedIndex = -1;
         }

@@ -4,16 +4,13 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Jalsano.Framework;
-using Jalsano.TDS.BusinessLayer;
 using Jalsano.TDS.BusinessLayer.Facade;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.WebLicense;
 using System.Data;
 using ApplicationHelper = Jalsano.ApplicationHelper;
 using System.Web.SessionState;
-using Jalsano.TDS.Facade;
 using System.ComponentModel;
-using Jalsano.TDS.BusinessObjects.Company;
 using AjaxControlToolkit;
 
 public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICallbackEventHandler
@@ -30,16 +27,16 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         int iBranchID = Convert.ToInt32(SessionHelper.Current.SelectedBranchID);
         if (ABConcept && !IsBranchZORO && hoBranchID == 0) { iBranchID = Convert.ToInt32(SessionHelper.Current.ParentBranchID);}
         // Following else if is added to Handle HO branch code selected data in case of A/B Concept
-        else if (hoBranchID > 0 && hoBranchID != SessionHelper.Current.SelectedBranchID && _formType == FormType.Form24Q)
+        else if (hoBranchID > 0 && hoBranchID != SessionHelper.Current.SelectedBranchID && _formType == FormType.Form24)
         {
             iBranchID = branch[branch.FindIndex(item => item.Code == HoBranchCode)].ID;
         }
 
-        if (ABConcept && isVendorClick && _formType == FormType.Form26Q)
+        if (ABConcept && isVendorClick && _formType == FormType.Form26)
         {
             iBranchID = VendorBranchID;
         }
-        if (ST27QBranchID != 0 && _formType == FormType.Form27Q)
+        if (ST27QBranchID != 0 && _formType == FormType.Form27)
         {
             iBranchID = ST27QBranchID;
         }
@@ -101,7 +98,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         txtAmtCashDrawn.Text = string.Empty;
         txtCreditedDate.Text = string.Empty;
 
-        if (_formType != FormType.Form24Q)
+        if (_formType != FormType.Form24)
         {
             txtITRate.Text = string.Empty;
             txtTaxDeductedRate.Text = string.Empty;
@@ -206,7 +203,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         }
 
         ClearAllControls();
-        if (_formType != FormType.Form24Q && _formType != FormType.Form27EQ && CheckLIcenseForBranchInput() && IsBranchZORO)
+        if (_formType != FormType.Form24 && _formType != FormType.Form27E && CheckLIcenseForBranchInput() && IsBranchZORO)
         {
             ClearBranchInputControls();
         }
@@ -232,7 +229,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
     {
         int intBranchID = Convert.ToInt32(SessionHelper.Current.SelectedBranchID); // Do not change refer to save click code for more info
         if(IsSYNORO && isVendorClick) { intBranchID = VendorBranchID; }
-        if (ST27QBranchID != 0 && _formType == FormType.Form27Q)
+        if (ST27QBranchID != 0 && _formType == FormType.Form27)
         {
             intBranchID = ST27QBranchID;
         }
@@ -280,7 +277,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 return;
             }
         }
-        if (_formType == FormType.Form24Q)
+        if (_formType == FormType.Form24)
         {
             //Validated credited date against
             // EmploymentFrom & EmploymentTo.
@@ -378,7 +375,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     }
                 }
 
-                if (_formType != FormType.Form24Q && IsSYNORO)
+                if (_formType != FormType.Form24 && IsSYNORO)
                 {
                     if (ddlSection.SelectedValue == "8" && txtName.Text != string.Empty)
                     {
@@ -436,12 +433,12 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     }
                 }
 
-                if (Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) == 2015 && (int)_quarter > (int)Jalsano.Framework.Quarter.Q2 || Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) > 2015)
+                if (Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) == 2015 && (int)_quarter > (int)Jalsano.Framework.Quarter.Quarter2 || Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) > 2015)
                 {
-                    if (txtCertNo.Text.Trim().Length > 0 && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26Q)
+                    if (txtCertNo.Text.Trim().Length > 0 && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26)
                     {
 
-                        int tpValue = new DeductionFacade().CheckFor15Gor15HUnique(intBranchID, txtCertNo.Text, txtName.Text.Substring(txtName.Text.Length - 10, 10), txtSerialNo.Text.Trim() != string.Empty ? Jalsano.Framework.Common.ConvertToInt(txtSerialNo.Text.Trim()) : 0, Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) == 2015 && (int)_quarter > (int)Jalsano.Framework.Quarter.Q2 ? 3 : Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) > 2015 ? 1 : 0);
+                        int tpValue = new DeductionFacade().CheckFor15Gor15HUnique(intBranchID, txtCertNo.Text, txtName.Text.Substring(txtName.Text.Length - 10, 10), txtSerialNo.Text.Trim() != string.Empty ? Jalsano.Framework.Common.ConvertToInt(txtSerialNo.Text.Trim()) : 0, Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) == 2015 && (int)_quarter > (int)Jalsano.Framework.Quarter.Quarter2 ? 3 : Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) > 2015 ? 1 : 0);
 
                         if (tpValue < 0)
                         {
@@ -461,7 +458,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 }
                 else
                 {
-                    if (txtCertNo.Text.Trim().Length > 0 && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26Q)
+                    if (txtCertNo.Text.Trim().Length > 0 && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26)
                     {
                         ShowAlertMessage("For \"NO DEDUCTION U/S 197A\", 15G/15H UIN is not required.\\nIt is applicable from FY 2015-16 Q3.");
                         return;
@@ -487,7 +484,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
 
 
-                if (ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Advanced_27EQ_13A_Form] && !(SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin) && hdnDeductionID.Value == "-1" && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26Q)
+                if (ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Advanced_27EQ_13A_Form] && !(SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin) && hdnDeductionID.Value == "-1" && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26)
                 {
                     ShowAlertMessage("Manual entry of 15G/15H entry is not allowed as it is uploaded centrally");
                     return;
@@ -547,7 +544,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 }
                 ShowAlertMessage("Record Saved successfully.");
                 hdnDeductionID.Value = "-1";
-                if (_formType != FormType.Form24Q && CheckLIcenseForBranchInput() && IsBranchZORO && _formType != FormType.Form27EQ)
+                if (_formType != FormType.Form24 && CheckLIcenseForBranchInput() && IsBranchZORO && _formType != FormType.Form27E)
                 {
                     ShowReport(returnValue, true);
                     ClearBranchInputControls();

@@ -7,15 +7,10 @@ using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.BusinessLayer.Facade;
 using System.Data.SqlClient;
-using Jalsano.Framework.Exceptions;
-using Jalsano.Framework.ExtensionMethods;
-using Jalsano.Framework.Database;
 using System.Web.UI.HtmlControls;
 using System.Web;
 using AjaxControlToolkit;
-using Jalsano.TDS.BusinessLayer.Manage;
 using Jalsano.WebLicense;
-using Jalsano.TDS.BusinessLayer.Helper;
 using System.Data.SqlTypes;
 
 public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRequiresSessionState
@@ -44,23 +39,23 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             th.Visible = CheckLIcenseForBranchInput() ? (IsBranchZORO ? !SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin : false) : false;
 
             Label lbl = (Label)e.Item.FindControl("lblDate");
-            lbl.Text = _formType != FormType.Form27D ? "Paid/Credited Date" : "Received/Debited Date";
+            lbl.Text = _formType != FormType.Form27E ? "Paid/Credited Date" : "Received/Debited Date";
             
             Label lb2 = (Label)e.Item.FindControl("lblTaxDeducted");
-            lb2.Text = _formType != FormType.Form27D ? "Tax Deducted" : "Tax Collected";
+            lb2.Text = _formType != FormType.Form27E ? "Tax Deducted" : "Tax Collected";
             
             Label lb3 = (Label)e.Item.FindControl("lblTaxDedDate");
-            lb3.Text = _formType != FormType.Form27D ? "Tax Deducted Date" : "Tax Collected Date";
+            lb3.Text = _formType != FormType.Form27E ? "Tax Deducted Date" : "Tax Collected Date";
 
             Label lb4 = (Label)e.Item.FindControl("lblNonDeductionReason");
-            lb4.Text = _formType != FormType.Form27D ? "Non Deduction Reason" : "Remarks for Collection";
+            lb4.Text = _formType != FormType.Form27E ? "Non Deduction Reason" : "Remarks for Collection";
             
             //added on 22/agu/2022 for ValueOfPurchase and CertificateDate against column heading 
             HtmlTableCell th1 = (HtmlTableCell)e.Item.FindControl("headerValueOfPur");
-            th1.Visible = _formType == FormType.Form27D ? true: false;
+            th1.Visible = _formType == FormType.Form27E ? true: false;
 
             HtmlTableCell th2 = (HtmlTableCell)e.Item.FindControl("headerTCSCertDate");
-            th2.Visible = _formType == FormType.Form27D ? true : false;
+            th2.Visible = _formType == FormType.Form27E ? true : false;
         }
         if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
         {
@@ -126,10 +121,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
             //added on 22/agu/2022 for ValueOfPurchase and CertificateDate against column heading 
             HtmlTableCell td4 = (HtmlTableCell)e.Item.FindControl("tdValueofPurchase");
-            td4.Visible = _formType == FormType.Form27D ? true : false;
+            td4.Visible = _formType == FormType.Form27E ? true : false;
 
             HtmlTableCell td5 = (HtmlTableCell)e.Item.FindControl("tdCertDate");
-            td5.Visible = _formType == FormType.Form27D ? true : false;
+            td5.Visible = _formType == FormType.Form27E ? true : false;
 
             //modified on 27-Mar-2020 to implement Core Branch Input code
             //Modified on 29-Mar-2025 to implement ZORO Functionality

@@ -10,7 +10,6 @@ using System.Web.SessionState;
 using System.Web.UI;
 
 using Jalsano.Framework;
-using Jalsano.Framework.Data;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.BusinessLayer.Facade;
 using ICSharpCode.SharpZipLib.Zip;

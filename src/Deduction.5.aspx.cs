@@ -8,21 +8,12 @@ using Excel = Microsoft.Office.Interop.Excel;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data;
 using System.Text;
-using Jalsano.BusinessObjects;
 using Jalsano.Framework;
-using Jalsano.TDS;
-using Jalsano.TDS.Account;
 using Jalsano.TDS.BusinessObjects;
-using Jalsano.TDS.BusinessRules;
-using Jalsano.TDS.Service;
-using Jalsano.BusinessObjects.Business;
-using Jalsano.TDS.BusinessLayer.Deduction;
-using Jalsano.TDS.BusinessLayer;
 using Jalsano.TDS.BusinessLayer.Facade;
 using System.Security.AccessControl;
 using System.Transactions;
 using Jalsano.WebLicense;
-using Jalsano.TDS;
 using Jalsano.TDS.BusinessObjects;
 
 public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRequiresSessionState, ICallbackEventHandler
@@ -652,8 +643,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         // The super-admin term adds nothing, since IsBranchZORO alone already decides this part.
         // Reports are shown only for ZORO branches on Form or Loader pages that have a Print
         // licence.
-        btnReport.Visible = (_formType == FormType.Form || _formType == FormType.Loader) && Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Print] && ((SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && IsBranchZORO) || IsBranchZORO);
-        btnDailyReport.Visible = (_formType == FormType.Form || _formType == FormType.Loader) && Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Print] && ((SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && IsBranchZORO) || IsBranchZORO);
+        btnReport.Visible = (_formType == FormType.Form26 || _formType == FormType.Form27) && Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Print] && ((SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && IsBranchZORO) || IsBranchZORO);
+        btnDailyReport.Visible = (_formType == FormType.Form26 || _formType == FormType.Form27) && Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Print] && ((SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && IsBranchZORO) || IsBranchZORO);
         var company = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID).Code;
         // The CBS file button follows the daily-report button's visibility.
         btnCBSFile.Visible = btnDailyReport.Visible;

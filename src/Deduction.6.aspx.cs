@@ -1,23 +1,20 @@
 using System;
 using System.Web.UI.WebControls;
 using Jalsano.Framework;
-using Jalsano.Framework.Cryptography;
 using Jalsano.TDS.BusinessLayer.Facade;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.Framework.Utils;
+using Jalsano.WebLicense;
 using System.Linq;
 using System.Web.UI;
 using System.Data;
 using System.IO;
 using ADODB;
-using Jalsano.ApplicationHelper;
-using Jalsano.ApplicationHelper.Data.DataSets;
 using System.Reflection;
 using ICSharpCode.SharpZipLib.Zip;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Data.OleDb;
 using System.Web.UI.HtmlControls;
-using Jalsano.TDS.BusinessObjects.Util;
 
 public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRequiresSessionState, ICallbackEventHandler
 {
@@ -229,13 +226,13 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
     private void CheckLicenseForIB()
     {
-        btnBranchInput.Visible = (CheckLIcenseForBranchInput() && this.IsBranchZORO && !IsExcludeChallan);
-        hdnIsValid.Value = (CheckLIcenseForBranchInput() && this.IsBranchZORO ? "1" : "0");
+        btnBranchInput.Visible = (CheckLIcenseForBranchInput() && IsBranchZORO && !IsExcludeChallan);
+        hdnIsValid.Value = (CheckLIcenseForBranchInput() && IsBranchZORO ? "1" : "0");
         // The challan detail is hidden when hdnIsUBI is "1", and also when the branch-input
         // license applies to a ZORO branch that is not excluding challans; in every other case it
         // is shown.
-        divChallanDetail.Visible = (hdnIsUBI.Value == "1" ? false : (CheckLIcenseForBranchInput() && (!CheckLIcenseForBranchInput() || this.IsBranchZORO) && !IsExcludeChallan ? false : true));
-        divBranchInput.Visible = (CheckLIcenseForBranchInput() && this.IsBranchZORO && !IsExcludeChallan && hdnEntryType.Value == "1" ? true : false);
+        divChallanDetail.Visible = (hdnIsUBI.Value == "1" ? false : (CheckLIcenseForBranchInput() && (!CheckLIcenseForBranchInput() || IsBranchZORO) && !IsExcludeChallan ? false : true));
+        divBranchInput.Visible = (CheckLIcenseForBranchInput() && IsBranchZORO && !IsExcludeChallan && hdnEntryType.Value == "1" ? true : false);
         if (btnBranchInput.Visible)
         { txtAmountOfPayment.Attributes.Add("onkeyup", "CalculateTDS();"); }
 
@@ -432,7 +429,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         SessionHelper.Current.AutoCompleteParameterList.Clear();
         // The form type is mapped to the codes 26Q → 1, 27Q → 2, 27EQ → 3; any other form type
         // gets 4.
-        SessionHelper.Current.AutoCompleteParameterList.Add(new AutoCompleteParameter() { DisplayName = AutoCompleteParameterEnum.TDSTDSTypeID, Value = _formType == FormType.ITNS26Q ? "1" : (_formType == FormType.ITNS27Q ? "2" : (_formType == FormType.ITNS27EQ ? "3" : "4")) });
+        SessionHelper.Current.AutoCompleteParameterList.Add(new AutoCompleteParameter() { DisplayName = AutoCompleteParameterEnum.TDSTDSTypeID, Value = _formType == FormType.Form26 ? "1" : (_formType == FormType.Form27 ? "2" : (_formType == FormType.Form27E ? "3" : "4")) });
         // The quarter comes from the part-payment list while part payment is active, and from the
         // main list otherwise. "-1" stands in when nothing is selected.
         SessionHelper.Current.AutoCompleteParameterList.Add(new AutoCompleteParameter() { DisplayName = AutoCompleteParameterEnum.TDSQuarterID, Value = this.hdnIsPartPaymentActive.Value == "1" ? (ddlPPQuarter.SelectedItem == null ? "-1" : ddlPPQuarter.SelectedItem.Value) : (ddlQuarter.SelectedItem == null ? "-1" : ddlQuarter.SelectedItem.Value) });

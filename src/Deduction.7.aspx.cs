@@ -66,7 +66,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
     {
         // Only 24Q reads the default settings. For other forms hdnAllow92A92B keeps whatever value
         // it already had.
-        if (_formType == FormType.Form24Q)
+        if (_formType == FormType.Form24)
         {
 
             DefaultSettingsFacade ds = new DefaultSettingsFacade();
@@ -117,7 +117,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         
         // With the 24Q option on, entries without a short description show TaxName instead of
         // SectionName.
-        if (hdnAllow92A92B.Value == "1" && _formType == FormType.Form24Q)
+        if (hdnAllow92A92B.Value == "1" && _formType == FormType.Form24)
         {
             chkSections.DataSource = sections.Select(ts => new { SectionId = ts.SectionId, SectionName = ts.ShortDesc == string.Empty ? ts.TaxName + " - " + ts.Description : ts.SectionName + " - " + ts.ShortDesc });
 
@@ -219,7 +219,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         // Quarters 3 and 4 of those years keep them.
         if (Convert.ToInt32(_quarter) <= 2 && Convert.ToInt32(SessionHelper.Current.FinYear) <= 2014)
         {
-            if (_formType == Jalsano.Framework.FormType.Form26Q) //26Q
+            if (_formType == Jalsano.Framework.FormType.Form26) //26Q
             {
                 if (sections.FindIndex(item => item.TaxName == "4DA") > -1)
                 {
@@ -230,7 +230,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                     sections.RemoveAt(sections.FindIndex(item => item.TaxName == "4BA"));
                 }
             }
-            else if (_formType == Jalsano.Framework.FormType.Form27Q)
+            else if (_formType == Jalsano.Framework.FormType.Form27)
             {
                 if (sections.FindIndex(item => item.TaxName == "4BA") > -1)
                 {
@@ -243,7 +243,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
 
         if (Convert.ToInt32(SessionHelper.Current.FinYear) <= 2014)
         {
-            if (_formType == Jalsano.Framework.FormType.Form26Q) //26Q
+            if (_formType == Jalsano.Framework.FormType.Form26) //26Q
             {
                 if (sections.FindIndex(item => item.TaxName == "92D") > -1)
                 {
@@ -254,7 +254,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                     sections.RemoveAt(sections.FindIndex(item => item.TaxName == "LBB"));
                 }
             }
-            else if (_formType == Jalsano.Framework.FormType.Form27Q)
+            else if (_formType == Jalsano.Framework.FormType.Form27)
             {
                 if (sections.FindIndex(item => item.TaxName == "LBB") > -1)
                 {
@@ -264,7 +264,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         }
 
         // Before 2013, 9IA is hidden for every form except 26Q.
-        if (Common.ConvertToInt(SessionHelper.Current.FinYear) < 2013 && _formType != Jalsano.Framework.FormType.Form26Q)
+        if (Common.ConvertToInt(SessionHelper.Current.FinYear) < 2013 && _formType != Jalsano.Framework.FormType.Form26)
         {
             if (sections.FindIndex(item => item.TaxName == "9IA") > -1)
             {
@@ -273,7 +273,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         }
 
         // 4IC is hidden only for 26Q before 2017. Other forms keep it in every year.
-        if (Common.ConvertToInt(SessionHelper.Current.FinYear) < 2017 && _formType == Jalsano.Framework.FormType.Form26Q)
+        if (Common.ConvertToInt(SessionHelper.Current.FinYear) < 2017 && _formType == Jalsano.Framework.FormType.Form26)
         {
             if (sections.FindIndex(item => item.TaxName == "4IC") > -1)
             {
@@ -285,7 +285,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         // The Allow92A92B label, which uses TaxName, applies only to 24Q and depends on
         // hdnAllow92A92B. LoadDefaultSetting must run first, or the hidden field keeps its
         // previous value.
-        if (hdnAllow92A92B.Value == "1" && _formType == FormType.Form24Q)
+        if (hdnAllow92A92B.Value == "1" && _formType == FormType.Form24)
         {
             ddlSection.DataSource = sections.Select(ts => new { SectionId = ts.SectionId, SectionName = ts.ShortDesc == string.Empty ? ts.TaxName + " - " + ts.Description : ts.SectionName + " - " + ts.ShortDesc });
         }
@@ -332,11 +332,11 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         string returnEnum = string.Empty;
         switch (_formType)
         {
-            case FormType.Form24Q:
+            case FormType.Form24:
                 NonDeductionReasonForForm24 nonDedReason10 = ((NonDeductionReasonForForm24)nonDedReason);
                 returnEnum = EnumToHumanReadable.StringFor(nonDedReason10);
                 break;
-            case FormType.Form26Q:
+            case FormType.Form26:
                 // From 2017, value 2 on section 16 for 26Q shows a fixed call-centre label instead
                 // of the enum's readable name.
                 if (System.Convert.ToInt32(SessionHelper.Current.FinYear) >= 2017 && sectionID == 16 && (int)nonDedReason == 2)
@@ -349,11 +349,11 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                     returnEnum = EnumToHumanReadable.StringFor(nonDedReasonForForm26);
                 }
                 break;
-            case FormType.Form27Q:
+            case FormType.Form27:
                 NonDeductionReasonForForm27 nonDedReason27 = ((NonDeductionReasonForForm27)nonDedReason);
                 returnEnum = EnumToHumanReadable.StringFor(nonDedReason27);
                 break;
-            case FormType.Form27EQ:
+            case FormType.Form27E:
                 NonDeductionReasonForForm27E nonDedReasonForForm26E = ((NonDeductionReasonForForm27E)nonDedReason);
                 returnEnum = EnumToHumanReadable.StringFor(nonDedReasonForForm26E);
                 break;
@@ -369,14 +369,14 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         // For form types outside the four handled, both lists are bound with no data source and
         // show only "Select".
         DataTable nonDeductionReasons = null;
-        if (_formType == FormType.Form24Q)
+        if (_formType == FormType.Form24)
         {
             nonDeductionReasons = EnumConvertor.ToDataTable(typeof(NonDeductionReasonForForm24), typeof(HumanReadableAttribute));
 
             ddlSearchNonDedReason.DataSource = nonDeductionReasons;
             ddlNonDeductionReason.DataSource = nonDeductionReasons;
         }
-        else if (_formType == FormType.Form26Q)
+        else if (_formType == FormType.Form26)
         {
             nonDeductionReasons = EnumConvertor.ToDataTable(typeof(NonDeductionReasonForForm26), typeof(HumanReadableAttribute));
             // 26Q values are projected to Name/Value pairs so year rules can filter them. The
@@ -399,13 +399,13 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
             ddlSearchNonDedReason.DataSource = result;
             ddlNonDeductionReason.DataSource = result;
         }
-        else if (_formType == FormType.Form27Q)
+        else if (_formType == FormType.Form27)
         {
             nonDeductionReasons = EnumConvertor.ToDataTable(typeof(NonDeductionReasonForForm27), typeof(HumanReadableAttribute));
             ddlSearchNonDedReason.DataSource = nonDeductionReasons;
             ddlNonDeductionReason.DataSource = nonDeductionReasons;
         }
-        else if (_formType == FormType.Form27EQ)
+        else if (_formType == FormType.Form27E)
         {
             nonDeductionReasons = EnumConvertor.ToDataTable(typeof(NonDeductionReasonForForm27E), typeof(HumanReadableAttribute));
             ddlSearchNonDedReason.DataSource = nonDeductionReasons;
@@ -438,14 +438,14 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         {
             switch (_formType)
             {
-                case FormType.Form24Q:
+                case FormType.Form24:
                     ddlNonDeductionReason.Items.RemoveAt(ddlNonDeductionReason.Items.Count - 1);
                     break;
-                case FormType.Form26Q:
+                case FormType.Form26:
                     ddlNonDeductionReason.Items.RemoveAt(ddlNonDeductionReason.Items.Count - 1);
                     ddlNonDeductionReason.Items.RemoveAt(ddlNonDeductionReason.Items.Count - 1);
                     break;
-                case FormType.Form27Q:
+                case FormType.Form27:
                     ddlNonDeductionReason.Items.RemoveAt(ddlNonDeductionReason.Items.Count - 1);
                     break;
             }

@@ -1,11 +1,7 @@
 using ADODB;
 using AjaxControlToolkit;
 using Jalsano.Framework;
-using Jalsano.Framework.DataAccess;
-using Jalsano.Framework.Security;
-using Jalsano.Security.BusinessObjects;
 using Jalsano.TDS.BusinessObjects;
-using Jalsano.TDS.Facade;
 using System;
 using System.Data;
 using System.Linq;
@@ -265,7 +261,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     }
                 }
                 // Surcharge and cess are filled only for Form26Q.
-                if (_formType == FormType.Form26Q)
+                if (_formType == FormType.Form26)
                 {
                     // Surcharge applies once earlier payments, this payment and the second part
                     // together exceed 10000000 and the rate is positive.
@@ -305,7 +301,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 if (incomeTaxAmount > 0)
                 {
                     txtTaxDedDate.Text = DateTime.Now.ToString("dd/MM/yyyy");
-                    if (_formType == FormType.Form26Q)
+                    if (_formType == FormType.Form26)
                     {
                         // This gives the effective rate. Example: IT rate 10 and surcharge 10 give
                         // 1. Cess 4% of 11 gives 0.44, for a total of 11.44.
@@ -350,7 +346,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     txtRate.Text = Math.Round(ITRate, 2).ToString();
                     txtRateAmount.Text = (paymentMode == -1 ? paymentMade * ITRate / 100 : Math.Ceiling(paymentMade * ITRate / 100)).ToString();
                     totalPaymentMade = Convert.ToDecimal(txtPaymentMade.Text) + Convert.ToDecimal(hdnServiceTax.Value);
-                    if (_formType == FormType.Form26Q)
+                    if (_formType == FormType.Form26)
                     {
                         if ((TOT_EXISTING_PAYMENTS + Common.ConvertToInt(txtPaymentMade.Text) + Common.ConvertToInt(txtAmountOfPayment.Text)) > 10000000)
                         {
@@ -476,7 +472,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     incomeTaxAmount = Math.Ceiling(incomeTaxAmount);
                 }
                 txtIncomeTaxAmount.Text = incomeTaxAmount > 0 ? (paymentMode == -1 ? Math.Round(incomeTaxAmount, 2) : Math.Round(incomeTaxAmount, 0, MidpointRounding.ToEven)).ToString() : string.Empty;
-                if (_formType == FormType.Form26Q)
+                if (_formType == FormType.Form26)
                 {
                     if (((TOT_EXISTING_PAYMENTS + Common.ConvertToInt(txtAmountOfPayment.Text) + Common.ConvertToInt(txtPaymentMade.Text)) > 10000000) && (Convert.ToDouble(txtITRate.Text) > 0))
                     {
@@ -506,7 +502,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 if (incomeTaxAmount > 0)
                 {
                     txtTaxDedDate.Text = DateTime.Now.ToString("dd/MM/yyyy");
-                    if (_formType == FormType.Form26Q)
+                    if (_formType == FormType.Form26)
                     {
                         surRate = Common.ConvertToDouble(txtITRate.Text) > 0 ? Common.ConvertToDouble(txtITRate.Text) *
                         (Common.ConvertToDouble(txtSurchargeRate.Text) / 100) : Common.ConvertToDouble(txtSurchargeRate.Text);
@@ -537,7 +533,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     txtRate.Text = Math.Round(ITRate, 2).ToString();
                     txtRateAmount.Text = (paymentMode == -1 ? paymentMade * ITRate / 100 : Math.Ceiling(paymentMade * ITRate / 100)).ToString();
                     totalPaymentMade = Convert.ToDecimal(hdnExtraPaymentMade.Value) + Convert.ToDecimal(hdnServiceTax.Value);
-                    if (_formType == FormType.Form26Q)
+                    if (_formType == FormType.Form26)
                     {
                         if ((TOT_EXISTING_PAYMENTS + Common.ConvertToInt(txtAmountOfPayment.Text) + Common.ConvertToInt(txtPaymentMade.Text)) > 10000000)
                         {

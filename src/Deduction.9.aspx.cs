@@ -6,7 +6,6 @@ using System.Web.UI;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessLayer.Facade;
 using Jalsano.TDS.BusinessObjects;
-using Jalsano.TDS.BusinessLayer.Data;
 
 public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRequiresSessionState, System.Web.UI.ICallbackEventHandler
 {

@@ -10,28 +10,11 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Jalsano;
 using Jalsano.Framework;
-using Jalsano.TDS.BusinessObjects.Deductee;
-using Jalsano.TDS.BusinessObjects.Deductor;
 using Jalsano.TDS.BusinessLayer.Facade;
-using Jalsano.TDS.BusinessObjects.Deductee.Form24;
-using Jalsano.TDS.BusinessObjects.Deductee.Form26;
-using Jalsano.TDS.BusinessObjects.Deductee.Form27;
-using Jalsano.TDS.BusinessObjects.Deductee.Form27E;
-using Jalsano.TDS.BusinessObjects.Reports;
-using Jalsano.TDS.BusinessObjects.Common;
-using Jalsano.TDS.BusinessObjects.Deductor.Form24;
-using Jalsano.TDS.BusinessObjects.Deductor.Form26;
-using Jalsano.TDS.BusinessObjects.Deductor.Form27;
-using Jalsano.TDS.BusinessObjects.Deductor.Form27E;
-using Jalsano.TDS.BusinessObjects.DataBaseObjects;
 using Jalsano.TDS.BusinessObjects;
-using Jalsano.TDS.DataAccess;
-using Jalsano.TDS.BusinessObjects.Challan;
 using System.Drawing;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.GZip;
-using Jalsano.TDS.BusinessObjects.Company;
-using Jalsano.Framework.Messaging;
 using System.Web.UI.WebControls.WebParts;
 using Jalsano.WebLicense;
 using System.Data.OleDb;
@@ -228,12 +211,12 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 }
                 else if (BranchType == "2")
                 {
-                    this.HoBranchCode = this.OPBranchCode;
+                    HoBranchCode = OPBranchCode;
                     this.hoBranchID = this.opBranchID;
                 }
                 else if (BranchType == "3")
                 {
-                    this.HoBranchCode = this.SPBranchCode;
+                    HoBranchCode = SPBranchCode;
                     this.hoBranchID = this.spBranchID;
                 }
                 else
@@ -261,14 +244,14 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                         this.hoBranchID = ST27QBranchID;
                     }
                 }
-                if (this.IsSYNORO && VendorBranchCode != string.Empty && this._formType == Jalsano.Framework.FormType.Form26 && VendorBranchCode.Trim() != string.Empty && VendorBranchCode.Trim() != "0")
+                if (IsSYNORO && VendorBranchCode != string.Empty && this._formType == Jalsano.Framework.FormType.Form26 && VendorBranchCode.Trim() != string.Empty && VendorBranchCode.Trim() != "0")
                 {
                     if (branch.FindIndex(item => item.Code == VendorBranchCode.Trim()) != -1)
                     {
                         VendorBranchID = branch[branch.FindIndex(item => item.Code == VendorBranchCode.Trim())].ID;
                     }
                 }
-                if (this.IsSYNORO && _formType != Jalsano.Framework.FormType.Form24)//Added on 01-07-2019
+                if (IsSYNORO && _formType != Jalsano.Framework.FormType.Form24)//Added on 01-07-2019
                 {
                     rowShowAllVendor.Visible = true;
                 }

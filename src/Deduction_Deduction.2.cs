@@ -13,7 +13,6 @@ using Jalsano;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.BusinessLayer.Facade;
 using Jalsano.Framework;
-using Microsoft.Office.Interop.Excel;
 using CoreExcel = Microsoft.Office.Interop.Excel;
 using Jalsano.WebLicense;
 
@@ -40,10 +39,10 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
         // Selects the list item at the current quarter's position (Q1 gives 1 ... Q4 gives 4), and
         // any other value falls back to index 0.
-        ddlPPQuarter.SelectedIndex = (_quarter == Quarter.Q1 ? 1 :
-                                     (_quarter == Quarter.Q2 ? 2 :
-                                     (_quarter == Quarter.Q3 ? 3 :
-                                     (_quarter == Quarter.Q4 ? 4 :
+        ddlPPQuarter.SelectedIndex = (_quarter == Quarter.Quarter1 ? 1 :
+                                     (_quarter == Quarter.Quarter2 ? 2 :
+                                     (_quarter == Quarter.Quarter3 ? 3 :
+                                     (_quarter == Quarter.Quarter4 ? 4 :
                                          0))));
 
         // Re-enabled here because it may have been disabled for an earlier entry.
@@ -65,16 +64,16 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
     {
         switch (formType)
         {
-            case FormType.Form12BA:
+            case FormType.Form24:
                 return (ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Form12BA]);
 
-            case FormType.Form16:
+            case FormType.Form26:
                 return (ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Form16]);
 
-            case FormType.Form16A:
+            case FormType.Form27:
                 return (ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Form16A]);
 
-            case FormType.Vendors:
+            case FormType.Form27E:
                 return (ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Vendors]);
 
             default:
@@ -89,7 +88,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
     private bool CheckLIcenseForBranchInput()
     {
         return ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Form16BranchInput]
-             && (_formType == FormType.Form16 || _formType == FormType.Form16A);
+             && (_formType == FormType.Form26 || _formType == FormType.Form27);
     }
 
     /// <summary>

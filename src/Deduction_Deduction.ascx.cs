@@ -1,4 +1,3 @@
-using Microsoft.Office.Interop.Excel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Jalsano;
 using Jalsano.Framework;
-using Jalsano.BusinessObjects;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.BusinessLayer.Facade;
 using System.Web.Services;
@@ -19,12 +17,9 @@ using System.Messaging;
 using ICSharpCode.SharpZipLib.Zip;
 using Excel = Microsoft.Office.Interop.Excel;
 using AjaxControlToolkit;
-using Jalsano.Common;
-using Jalsano.TDS.BusinessLayer.Services;
 using System.Web.Security;
 using Jalsano.WebLicense;
 using System.Data.SqlClient;
-using Jalsano.Security;
 
 public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSessionState, System.Web.UI.ICallbackEventHandler
 {
@@ -67,13 +62,13 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         deduction.IsOriginalEntry = 1;
         deduction.PartPaymentID = Common.ConvertToInt(hdnPartPaymentID.Value);
         deduction.NonDeductionReason = Common.ConvertToInt(ddlNonDeductionReason.SelectedItem.Value);
-        if (_formType != FormType.ITNS276)
+        if (_formType != FormType.Form24)
         {
             deduction.IncomeTaxRate = Common.ConvertToDouble(txtITRate.Text);
             deduction.TaxDeductedRate = Common.ConvertToDouble(txtTaxDeductedRate.Text);
             deduction.BookEntry = Common.ConvertToBoolean(chkBookEntry.Checked);
         }
-        if (_formType == FormType.ITNS26QC)
+        if (_formType == FormType.Form27)
         {
             deduction.GrossingUp = Common.ConvertToBoolean(ddlGrossingUpIndicator.SelectedItem.Value);
             deduction.emailDed = txtEmailDed.Text.Trim();
@@ -81,7 +76,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
             deduction.addressDed = txtAddressDed.Text.Trim();
             deduction.identNumDed = txtIdentNumDed.Text.Trim();
         }
-        if (_formType == FormType.F27Q)
+        if (_formType == FormType.Form27E)
         {
             deduction.CertDate = (txtCertDate.Text == "" ? Common.DefaultDate : Convert.ToDateTime(txtCertDate.Text));
             deduction.ValueOfPurchase = Convert.ToDouble(txtTotalValueOfPurchase.Text);
@@ -108,7 +103,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         }
         if (hdnIsFENNORIX.Value == "1")
         {
-            if (_formType == FormType.ITNS26QB || _formType == FormType.ITNS26QC)
+            if (_formType == FormType.Form26 || _formType == FormType.Form27)
             {
                 deduction.SectionID = Convert.ToInt32(hdnSectionID.Value);
                 deduction.BGLCodeID = Convert.ToInt32(hdnBGLCodeID.Value);
@@ -126,7 +121,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
 
         if (ABConcept)
         {
-            if (_formType == FormType.ITNS276)
+            if (_formType == FormType.Form24)
             {
                 string newDeducteeID = new DeductionFacade().GetNewDeducteeID(branchID, deduction.DeducteeID, deduction.DeductionID, hoBranchID, (int)_formType);
                 string[] split = newDeducteeID.Split('-');
@@ -406,7 +401,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         txtAmountOfPayment.Text = string.Empty;
         txtCreditedDate.Text = string.Empty;
 
-        if (_formType != FormType.ITNS276)
+        if (_formType != FormType.Form24)
         {
             txtITRate.Text = string.Empty;
             txtTaxDeductedRate.Text = string.Empty;
@@ -448,7 +443,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         txtAmountOfPayment.Enabled = true;
         txtCreditedDate.Enabled = true;
         txtIncomeTaxAmount.Enabled = true;
-        if (_formType == FormType.ITNS26QB)
+        if (_formType == FormType.Form26)
         {
             txtSurchargeRate.Enabled = false;
             txtSurchargeAmount.Enabled = false;

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.BusinessLayer.Facade;
-using Jalsano.TDS.Facade;
 using System.Linq;
 using System.Web.DynamicData;
 using AjaxControlToolkit;
@@ -22,7 +21,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         string sectionID;
         // In the CBI mode the dropdown value is not the section itself; the real section id comes
         // from the lookup, and the selected value is kept as the BGL code id instead.
-        if (this.hdnIsCBI.Value == "1" && (this._formType == FormType.Deduction || this._formType == FormType.EditDeduction))
+        if (this.hdnIsCBI.Value == "1" && (this._formType == FormType.Form26 || this._formType == FormType.Form27))
         {
             ts = new TDSRateFacade().GetSectionNameCBI(Common.ConvertToInt(this.ddlSection.SelectedValue));
             sectionID = ts.SectionId.ToString();
@@ -65,7 +64,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         }
         CheckLicenseForIB();
         string[] nationals = { "1", "2", "3", "4", "5", "8", "9", "13", "14", "15", "16", "17", "22", "23", "24" };
-        if (Common.ConvertToInt(SessionHelper.Current.FinYear) > 2012 && this._formType == FormType.Deduction)
+        if (Common.ConvertToInt(SessionHelper.Current.FinYear) > 2012 && this._formType == FormType.Form26)
         {
             this.LoadNonDeductionReason();
             // Reason "2" stays only for the listed sections, with sections 9, 15, 23 and 24 added
@@ -75,7 +74,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
                 this.ddlNonDeductionReason.Items.RemoveAt(this.ddlNonDeductionReason.Items.IndexOf(this.ddlNonDeductionReason.Items.FindByValue("2")));
             // Reason "9" applies only to 194N sections, and only from the second quarter of 2019
             // onward; before that it stays for every section.
-            if (!this.ddlSection.SelectedItem.Text.Contains("194N") && (Common.ConvertToInt(SessionHelper.Current.FinYear) == 2019 && this._quarter >= Quarter.SecondQuarter || Common.ConvertToInt(SessionHelper.Current.FinYear) > 2019))
+            if (!this.ddlSection.SelectedItem.Text.Contains("194N") && (Common.ConvertToInt(SessionHelper.Current.FinYear) == 2019 && this._quarter >= Quarter.Quarter2 || Common.ConvertToInt(SessionHelper.Current.FinYear) > 2019))
                 this.ddlNonDeductionReason.Items.RemoveAt(this.ddlNonDeductionReason.Items.IndexOf(this.ddlNonDeductionReason.Items.FindByValue("9")));
             // The earlier choice is restored when the rebuilt list still holds it; otherwise the
             // first entry is selected and the certificate number is cleared.
@@ -126,7 +125,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             this.txtTaxDedDate.Text = "";
             if (this.ddlSection.SelectedValue != "-1")
             {
-                if (this._formType == FormType.Deduction || this._formType == FormType.EditDeduction)
+                if (this._formType == FormType.Form26 || this._formType == FormType.Form27)
                 {
                     if (this.hdnIsValidPAN.Value == "-1" || this.hdnIsValidPAN.Value == "1")
                     {
@@ -151,7 +150,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
                             double ITRate = new DeductionFacade().GetTaxRate(System.Convert.ToInt16(sectionID));
                             this.hdnITRate.Value = ITRate.ToString();
                             this.txtITRate.Text = ITRate.ToString();
-                            if(this._formType == FormType.EditDeduction)
+                            if(this._formType == FormType.Form27)
                             {
                                 // Cess is 4 from financial year 2018 and 3 before it; new
                                 // deductions leave the field empty.
@@ -176,7 +175,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
                             this.hdnITRate.Value = "20";
                             this.txtITRate.Text = this.hdnITRate.Value;
                         }
-                        if (this._formType == FormType.EditDeduction)
+                        if (this._formType == FormType.Form27)
                         {
                             this.txtEduCessRate.Text = Convert.ToInt32(SessionHelper.Current.FinYear) >= 2018 ? "4" : "3";
                         }
@@ -209,7 +208,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         // This uses the same 194N and 2019 second-quarter rule as reason "9". CalculateValues runs
         // in both branches, so the totals are recalculated on the client whether the cash field is
         // shown or hidden.
-        if (ddlSection.SelectedItem.Text.Contains("194N") && (Common.ConvertToInt(SessionHelper.Current.FinYear) == 2019 && this._quarter >= Quarter.SecondQuarter || Common.ConvertToInt(SessionHelper.Current.FinYear) > 2019))
+        if (ddlSection.SelectedItem.Text.Contains("194N") && (Common.ConvertToInt(SessionHelper.Current.FinYear) == 2019 && this._quarter >= Quarter.Quarter2 || Common.ConvertToInt(SessionHelper.Current.FinYear) > 2019))
         {
             trAmtCashDrawn.Visible = true;
             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "CalculateValues", "CalculateValues();", true);

@@ -10,20 +10,10 @@ using System.Web.UI.WebControls.WebParts;
 using Jalsano;
 using Jalsano.TDS.BusinessLayer.Facade;
 using Jalsano.TDS.BusinessObjects;
-using Jalsano.TDS.BusinessObjects.Company;
-using Jalsano.TDS.BusinessObjects.Entity;
 using Jalsano.Framework;
 using Jalsano.WebLicense;
-using Jalsano.TDS.BusinessLayer.Excel;
-using Jalsano.TDS.BusinessLayer.Crypto;
 using AjaxControlToolkit;
-using Jalsano.TDS.BusinessLayer.E_Return.FVU;
-using Jalsano.TDS.BusinessLayer.E_Return.File_Generator;
 using System.Net.Mail;
-using Jalsano.TDS.BusinessLayer.E_Return.File_Generator.Form24Q;
-using Jalsano.TDS.BusinessLayer.E_Return.File_Generator.Form26Q;
-using Jalsano.TDS.BusinessLayer.E_Return.File_Generator.Form27E;
-using Jalsano.TDS.BusinessLayer.E_Return.File_Generator.Form27Q;
 
 public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICallbackEventHandler
 {
@@ -69,15 +59,15 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     ////Get Parent Branch ID
                     if (ABConcept && !IsBranchZORO && hoBranchID == 0)
                         branchid = Convert.ToInt32(SessionHelper.Current.ParentBranchID);
-                    else if (hoBranchID > 0 && hoBranchID != SessionHelper.Current.SelectedBranchID && _formType == FormType.Form24Q)
+                    else if (hoBranchID > 0 && hoBranchID != SessionHelper.Current.SelectedBranchID && _formType == FormType.Form24)
                         branchid = branch[branch.FindIndex(item => item.Code == HoBranchCode)].ID;
 
                     ////Vendor is clicked
-                    if (ABConcept && isVendorClick && _formType == FormType.Form26Q)
+                    if (ABConcept && isVendorClick && _formType == FormType.Form26)
                         branchid = VendorBranchID;
 
                     ////Party is clicked in 27Q
-                    if (ST27QBranchID != 0 && _formType == FormType.Form27Q)
+                    if (ST27QBranchID != 0 && _formType == FormType.Form27)
                         branchid = ST27QBranchID;
 
                     ////Get Deduction Detail
@@ -140,7 +130,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         }
                         hdnSectionID.Value = deduction.SectionID.ToString();
 
-                        if (deduction.FormType != FormType.Form24Q)
+                        if (deduction.FormType != FormType.Form24)
                             GetDeducteeDetail(Common.ConvertToInt(hdnDeducteeID.Value));
 
                         txtSerialNo.Text = Convert.ToString(deduction.DeductionSerialNo);
@@ -148,7 +138,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
                         // With FENNORIX on 26Q or 27Q the section list holds BGL code IDs, so the
                         // row is matched on BGLCodeID instead of SectionID.
-                        ddlSection.SelectedIndex = (hdnIsFENNORIX.Value == "1" && (_formType == FormType.Form26Q || _formType == FormType.Form27Q)) ? ddlSection.Items.IndexOf(ddlSection.Items.FindByValue(deduction.BGLCodeID.ToString())) : ddlSection.Items.IndexOf(ddlSection.Items.FindByValue(deduction.SectionID.ToString()));
+                        ddlSection.SelectedIndex = (hdnIsFENNORIX.Value == "1" && (_formType == FormType.Form26 || _formType == FormType.Form27)) ? ddlSection.Items.IndexOf(ddlSection.Items.FindByValue(deduction.BGLCodeID.ToString())) : ddlSection.Items.IndexOf(ddlSection.Items.FindByValue(deduction.SectionID.ToString()));
                         // Code added on 06 March,2014 to check whether the Section selected is 194N after edit for Advisory
                         if (ddlSection.SelectedItem.Text.Contains("194N"))
                         {
@@ -215,7 +205,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                                 // info panel instead of failing the load.
                                 try
                                 {
-                                    if (_formType != FormType.Form24Q)
+                                    if (_formType != FormType.Form24)
                                     {
                                         AdditionalAcInfo.Visible = true;
                                         SubAdditionalAcInfo.Visible = true;
@@ -239,7 +229,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
                                     try
                                     {
-                                        if (_formType != FormType.Form24Q)
+                                        if (_formType != FormType.Form24)
                                         {
                                             AdditionalAcInfo.Visible = true;
                                             SubAdditionalAcInfo.Visible = false;
@@ -257,13 +247,13 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                             }
                         }
 
-                        if (deduction.FormType != FormType.Form24Q)
+                        if (deduction.FormType != FormType.Form24)
                         {
                             txtITRate.Text = ExtMetClass.FormatString(Convert.ToString(deduction.IncomeTaxRate));
                             txtTaxDeductedRate.Text = ExtMetClass.FormatString(Convert.ToString(deduction.TaxDeductedRate));
                             chkBookEntry.Checked = deduction.BookEntry;
                         }
-                        if (_formType == FormType.Form27EQ)
+                        if (_formType == FormType.Form27E)
                         {
                             txtTotalValueOfPurchase.Text = (deduction.ValueOfPurchase > 0) ? deduction.ValueOfPurchase.ToString() : "";
                             // The default date means no certificate date, so the box is left
@@ -314,16 +304,16 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
                         // For 24Q the certificate number is greyed for non-deduction reasons "1"
                         // and "2". For the other forms it is greyed only for "1".
-                        txtCertNo.BackColor = (_formType == FormType.Form24Q) ? ((ddlNonDeductionReason.SelectedItem.Value == "1" || ddlNonDeductionReason.SelectedItem.Value == "2") ? System.Drawing.Color.FromName("#E5E5E5") : System.Drawing.Color.FromName("White")) : ((ddlNonDeductionReason.SelectedItem.Value == "1") ? System.Drawing.Color.FromName("#E5E5E5") : System.Drawing.Color.FromName("White"));
+                        txtCertNo.BackColor = (_formType == FormType.Form24) ? ((ddlNonDeductionReason.SelectedItem.Value == "1" || ddlNonDeductionReason.SelectedItem.Value == "2") ? System.Drawing.Color.FromName("#E5E5E5") : System.Drawing.Color.FromName("White")) : ((ddlNonDeductionReason.SelectedItem.Value == "1") ? System.Drawing.Color.FromName("#E5E5E5") : System.Drawing.Color.FromName("White"));
                         txtReferenceNo.Text = deduction.AdditionalField1;
                         // chkEdit was cleared just above, so while loading a row the amount fields
                         // for 24Q, 26Q and 27Q come out disabled. The Edit command ticks chkEdit
                         // only after this point.
                         if (chkEdit.Checked)
                         {
-                            if (deduction.FormType == FormType.Form24Q)
+                            if (deduction.FormType == FormType.Form24)
                                 txtEduCessAmount.Enabled = true;
-                            if (deduction.FormType == FormType.Form26Q || deduction.FormType == FormType.Form27Q)
+                            if (deduction.FormType == FormType.Form26 || deduction.FormType == FormType.Form27)
                             {
                                 txtIncomeTaxAmount.Enabled = true;
                                 txtSurchargeAmount.Enabled = true;
@@ -332,9 +322,9 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         }
                         else
                         {
-                            if (deduction.FormType == FormType.Form24Q)
+                            if (deduction.FormType == FormType.Form24)
                                 txtEduCessAmount.Enabled = false;
-                            if (deduction.FormType == FormType.Form26Q || deduction.FormType == FormType.Form27Q)
+                            if (deduction.FormType == FormType.Form26 || deduction.FormType == FormType.Form27)
                             {
                                 txtIncomeTaxAmount.Enabled = false;
                                 txtSurchargeAmount.Enabled = false;
@@ -403,7 +393,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         // Net payable is the amount excluding tax plus service tax minus TDS. For
                         // example, 10000 + 1500 - 1000 = 10500.
                         txtNetPayable.Text = (deduction.ExcludeST + deduction.ServiceTax - deduction.OriginalTaxDeducted).ToString();
-                        if (!(hdnIsFENNORIX.Value == "1" && _formType == FormType.Form26Q))
+                        if (!(hdnIsFENNORIX.Value == "1" && _formType == FormType.Form26))
                             lblBGLCode.Text = deduction.BGLCode + "-" + deduction.SectionName;
                         txtRegNo.Text = deduction.STRegNo;
                         #endregion
@@ -426,7 +416,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         #endregion
 
                         #region AY2016-17
-                        if (deduction.FormType == FormType.Form27Q)
+                        if (deduction.FormType == FormType.Form27)
                         {
                             // Index 0 is the grossing-up "yes" entry, and index 1 is "no".
                             ddlGrossingUpIndicator.SelectedIndex = (deduction.GrossingUp == true) ? 0 : 1;
@@ -635,7 +625,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         Jalsano.TDS.BusinessObjects.TaxSections rc = new Jalsano.TDS.BusinessObjects.TaxSections();
                         if (hdnIsFENNORIX.Value == "1")
                         {
-                            if (_formType == FormType.Form26Q || _formType == FormType.Form27Q)
+                            if (_formType == FormType.Form26 || _formType == FormType.Form27)
                             {
                                 // Entry type 4 rows keep their section fixed and show the section
                                 // name. Other rows look up the BGL code description and remember
@@ -707,15 +697,15 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     ////Get Parent Branch ID
                     if (ABConcept && !IsBranchZORO && hoBranchID == 0)
                         branchid = Convert.ToInt32(SessionHelper.Current.ParentBranchID);
-                    else if (hoBranchID > 0 && hoBranchID != SessionHelper.Current.SelectedBranchID && _formType == FormType.Form24Q)
+                    else if (hoBranchID > 0 && hoBranchID != SessionHelper.Current.SelectedBranchID && _formType == FormType.Form24)
                         branchid = branch[branch.FindIndex(item => item.Code == HoBranchCode)].ID;
 
                     ////Vendor is clicked
-                    if (ABConcept && isVendorClick && _formType == FormType.Form26Q)
+                    if (ABConcept && isVendorClick && _formType == FormType.Form26)
                         branchid = VendorBranchID;
 
                     ////Party is clicked in 27Q
-                    if (ST27QBranchID != 0 && _formType == FormType.Form27Q)
+                    if (ST27QBranchID != 0 && _formType == FormType.Form27)
                         branchid = ST27QBranchID;
 
                     #region Added on 15-07-2013 to prevent deletion of imported records
@@ -764,7 +754,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     {
                         // The message says "Collection" for 27EQ and "Deduction" for the other
                         // forms.
-                        BasePage.ShowAlertMessage("Quarter is locked. Cannot delete " + ((_formType == FormType.Form27EQ) ? "Collection." : "Deduction."));
+                        BasePage.ShowAlertMessage("Quarter is locked. Cannot delete " + ((_formType == FormType.Form27E) ? "Collection." : "Deduction."));
                     }
                 }
                 else if (e.CommandName == "Print")
