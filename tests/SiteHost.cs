@@ -12,6 +12,9 @@ using Jalsano;
 using Jalsano.Framework;
 using Jalsano.WebLicense;
 
+// The tests share one site and one database, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Deduction.Tests
 {
     /// <summary>
@@ -48,7 +51,7 @@ namespace Deduction.Tests
 
         private class WorkerRequest : SimpleWorkerRequest
         {
-            private readonly string verb, cookie;
+            private readonly string verb, cookie, path;
             private readonly byte[] body;
             private readonly MemoryStream output = new MemoryStream();
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
@@ -58,11 +61,15 @@ namespace Deduction.Tests
                 : base(path.TrimStart('/'), query, new StringWriter())
             {
                 this.verb = verb;
+                this.path = "/" + path.TrimStart('/');
                 this.cookie = cookie;
                 this.body = body;
             }
 
             public override string GetHttpVerbName() { return verb; }
+            public override string GetUriPath() { return path; }
+            public override string GetFilePath() { return path; }
+            public override string GetPathInfo() { return ""; }
 
             public override string GetKnownRequestHeader(int index)
             {
@@ -120,6 +127,16 @@ namespace Deduction.Tests
         public byte[] Body = new byte[0];
 
         public string Text { get { return Encoding.UTF8.GetString(Body); } }
+
+        /// <summary>The exception of an error page (Mono writes it into a comment at the end), or null.</summary>
+        public string Error
+        {
+            get
+            {
+                Match match = Regex.Match(Text, "<!--\\s*(\\[[^\\]]*Exception\\].*?)-->", RegexOptions.Singleline);
+                return match.Success ? WebUtility.HtmlDecode(match.Groups[1].Value) : null;
+            }
+        }
 
         public string Header(string name)
         {
@@ -189,6 +206,7 @@ namespace Deduction.Tests
         public string Path, Query;
         public Response Last;
         public Dictionary<string, string> Fields = new Dictionary<string, string>();
+        private readonly HashSet<string> names = new HashSet<string>();
 
         public Response Get(string path, string query)
         {
@@ -204,11 +222,11 @@ namespace Deduction.Tests
             return Post(form);
         }
 
-        /// <summary>Posts the page back as a submit button does: its name and value go with the form.</summary>
-        public Response Submit(string button)
+        /// <summary>Posts the page back as a click of the submit button with that ID does: its name and value go with the form.</summary>
+        public Response Submit(string id)
         {
             var form = new Dictionary<string, string>(Fields) { ["__EVENTTARGET"] = "", ["__EVENTARGUMENT"] = "" };
-            form[button] = "x";
+            form[Name(id)] = "x";
             return Post(form);
         }
 
@@ -237,10 +255,12 @@ namespace Deduction.Tests
         private void ReadFields(string html)
         {
             Fields.Clear();
+            names.Clear();
             foreach (Match input in Regex.Matches(html, "<input[^>]*>", RegexOptions.IgnoreCase))
             {
                 string name = Attribute(input.Value, "name");
                 string type = (Attribute(input.Value, "type") ?? "text").ToLower();
+                names.Add(name);
                 if (name == null || Regex.IsMatch(input.Value, "\\sdisabled", RegexOptions.IgnoreCase) || type == "submit" || type == "button" || type == "image" ||
                     ((type == "checkbox" || type == "radio") && !Regex.IsMatch(input.Value, "checked", RegexOptions.IgnoreCase)))
                 {
@@ -273,7 +293,7 @@ namespace Deduction.Tests
         /// <summary>The field whose name ends with the control's ID (the master page prefixes the names).</summary>
         public string Name(string id)
         {
-            return Fields.Keys.FirstOrDefault(k => k.EndsWith("$" + id) || k == id) ?? throw new KeyNotFoundException(id);
+            return names.FirstOrDefault(k => k.EndsWith("$" + id) || k == id) ?? throw new KeyNotFoundException(id);
         }
 
         public void Set(string id, string value)

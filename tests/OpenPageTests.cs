@@ -1,0 +1,51 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Deduction.Tests
+{
+    /// <summary>Opening the deduction page for a return (issue 3): the licence, the lists and the page's rules.</summary>
+    public class OpenPageTests
+    {
+        public static readonly string[] Features = { "Form12BA", "Form16", "Form16A", "Vendors", "IsReportingBranch", "Print" };
+
+        public OpenPageTests()
+        {
+            Site.ResetDatabase();
+            Site.Proxy.SignInAs("admin", "ZO001", "2019");
+        }
+
+        public static Browser Open(string form, string quarter)
+        {
+            var browser = new Browser();
+            browser.Get("Deduction/Deduction.aspx", Site.PageQuery(form, quarter));
+            return browser;
+        }
+
+        [Fact]
+        public void TheLicenceThatShipsRefusesThePage()
+        {
+            Site.Proxy.SetLicence(2019, new string[0]);
+            Response response = Open("Form26", "Quarter1").Last;
+            Assert.True(302 == response.Status, response.Text);
+            Assert.EndsWith("/Shared/Home.aspx", response.Header("Location"));
+        }
+
+        [Fact]
+        public void ShowAllListsTheReturnsDeductionsWithTheirTotal()
+        {
+            Site.Proxy.SetLicence(2019, Features);
+            Browser page = Open("Form26", "Quarter1");
+            Assert.Equal(200, page.Last.Status);
+            Assert.Contains(">194A - Interest</option>", page.Last.Text);
+            Assert.Contains(">Q1</option>", page.Last.Text);
+            Assert.Contains("NO DEDUCTION U/S 197A", page.Last.Text);
+
+            string html = page.Submit("btnClear").Text;
+            Assert.True(page.Last.Error == null, page.Last.Error);
+            Assert.Contains("Ravi Kumar", html);
+            Assert.Contains("Meena Traders", html);
+            Assert.DoesNotContain("Asha Verma", html);
+            Assert.Contains("DeductionTotal : Rs. 12000", html);
+        }
+    }
+}
