@@ -9,10 +9,9 @@ if [ ! -f "$root/web/bin/Deduction.dll" ] || [ -n "$(find "$root/src" "$root/Jal
 fi
 run=/tmp/deduction-site
 mkdir -p "$run"
-pkill -f "fastcgi-mono-server4.*$run/fastcgi.socket" 2>/dev/null || true
-rm -f "$run/fastcgi.socket"
-MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$root/web" /socket=unix:"$run/fastcgi.socket" \
-    /filename="$run/fastcgi.socket" > "$run/fastcgi.log" 2>&1 &
+pkill -f "fastcgi-mono-server4.*--port=9000" 2>/dev/null || true
+MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$root/web" --socket=tcp --address=127.0.0.1 --port=9000 \
+    > "$run/fastcgi.log" 2>&1 &
 cat > "$run/nginx.conf" <<CONF
 pid $run/nginx.pid;
 error_log $run/nginx-error.log;
@@ -25,7 +24,7 @@ http {
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-            fastcgi_pass unix:$run/fastcgi.socket;
+            fastcgi_pass 127.0.0.1:9000;
         }
         root $root/web;
     }

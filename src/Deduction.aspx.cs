@@ -530,7 +530,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 LoadCountries();
                 LoadRemittances();
             }
-            if (hdnIsEReturnGenerated.Value == "N")
+            if (hdnIsEReturnGenerated.Value == "N" && btnSave.Enabled)
             {
 
                 if (formType == "Form24")

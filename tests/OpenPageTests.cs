@@ -47,5 +47,37 @@ namespace Deduction.Tests
             Assert.DoesNotContain("Asha Verma", html);
             Assert.Contains("DeductionTotal : Rs. 12000", html);
         }
+
+        [Fact]
+        public void AReturnWithoutADeductorSendsTheUserToTheDeductorScreen()
+        {
+            Site.Proxy.SetLicence(2019, Features);
+            Site.Sql("DELETE FROM deductor WHERE branchid = 1 AND quarter = 2");
+            Response response = Open("Form26", "Quarter2").Last;
+            Assert.Equal(302, response.Status);
+            Assert.EndsWith("/Deductor/Deductor.aspx", response.Header("Location"));
+            Assert.Equal(200, Open("Form26", "Quarter1").Last.Status);
+        }
+
+        [Fact]
+        public void ALockedQuarterAFiledReturnOrNoRightToSaveLeaveTheDataViewOnly()
+        {
+            Site.Proxy.SetLicence(2019, Features);
+            Assert.DoesNotMatch("<input[^>]*btnSave\"[^>]*disabled", Open("Form26", "Quarter1").Last.Text);
+            Site.Proxy.SignInAs("clerk", "ZO001", "2019");
+            Assert.Matches("<input[^>]*btnSave\"[^>]*disabled", Open("Form26", "Quarter1").Last.Text);
+            Site.Proxy.SignInAs("admin", "ZO001", "2019");
+
+            Site.Sql("INSERT INTO quarterlock VALUES (1, 2, 1)");
+            string html = Open("Form26", "Quarter1").Last.Text;
+            Assert.Contains("Quarter has locked in Bulk challan", html);
+            Assert.Matches("<input[^>]*btnSave\"[^>]*disabled", html);
+
+            Site.Sql("INSERT INTO ereturn VALUES (1, 2, 3)");
+            html = Open("Form26", "Quarter3").Last.Text;
+            Assert.Contains("Data can only be viewed.", html);
+            Assert.Matches("<input[^>]*btnNew\"[^>]*disabled", html);
+            Assert.Matches("<input[^>]*btnSave\"[^>]*disabled", html);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -187,6 +188,19 @@ namespace Deduction.Tests
             if (setup.ExitCode != 0)
             {
                 throw new InvalidOperationException("db/setup.sh failed");
+            }
+        }
+
+        /// <summary>Runs SQL on the site's database (the one web/web.config names); gives the first value, if any.</summary>
+        public static object Sql(string sql)
+        {
+            var config = XDocument.Load(Path.Combine(Root, "web", "web.config"));
+            string connection = config.Descendants("connectionStrings").Elements("add").First().Attribute("connectionString").Value;
+            using (var db = new Npgsql.NpgsqlConnection(connection))
+            using (var command = new Npgsql.NpgsqlCommand(sql, db))
+            {
+                db.Open();
+                return command.ExecuteScalar();
             }
         }
 
