@@ -504,6 +504,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 }
                 int pageIndex = Convert.ToInt32(selectedPageIndex.Value);
                 int pageSize = Convert.ToInt32(selectedPageSize.Value);
+                LoadDeductions(pageIndex, pageSize);
+                UpdateStatus(pageIndex, totalRowCount, pageSize);
 
                 CheckLicenseForIB();
                 if (returnValue == "-2")

@@ -42,9 +42,9 @@ namespace Deduction.Tests
             SessionHelper.SignIn = () => new[] { user, branch, year };
         }
 
-        public Response Process(string verb, string path, string query, string cookie, byte[] body)
+        public Response Process(string verb, string path, string query, string cookie, byte[] body, string contentType = "application/x-www-form-urlencoded")
         {
-            var request = new WorkerRequest(verb, path, query, cookie, body);
+            var request = new WorkerRequest(verb, path, query, cookie, body, contentType);
             HttpRuntime.ProcessRequest(request);
             request.Done.WaitOne(TimeSpan.FromSeconds(60));
             return request.Response;
@@ -52,16 +52,17 @@ namespace Deduction.Tests
 
         private class WorkerRequest : SimpleWorkerRequest
         {
-            private readonly string verb, cookie, path;
+            private readonly string verb, cookie, path, contentType;
             private readonly byte[] body;
             private readonly MemoryStream output = new MemoryStream();
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
             public readonly Response Response = new Response();
 
-            public WorkerRequest(string verb, string path, string query, string cookie, byte[] body)
+            public WorkerRequest(string verb, string path, string query, string cookie, byte[] body, string contentType)
                 : base(path.TrimStart('/'), query, new StringWriter())
             {
                 this.verb = verb;
+                this.contentType = contentType;
                 this.path = "/" + path.TrimStart('/');
                 this.cookie = cookie;
                 this.body = body;
@@ -69,15 +70,16 @@ namespace Deduction.Tests
 
             public override string GetHttpVerbName() { return verb; }
             public override string GetUriPath() { return path; }
-            public override string GetFilePath() { return path; }
-            public override string GetPathInfo() { return ""; }
+            // A page method's path (Page.aspx/Method) is the page's file path and the method as path info.
+            public override string GetFilePath() { return path.Contains(".aspx/") ? path.Substring(0, path.IndexOf(".aspx/") + 5) : path; }
+            public override string GetPathInfo() { return path.Substring(GetFilePath().Length); }
 
             public override string GetKnownRequestHeader(int index)
             {
                 switch (index)
                 {
                     case HeaderCookie: return cookie;
-                    case HeaderContentType: return body == null ? null : "application/x-www-form-urlencoded";
+                    case HeaderContentType: return body == null ? null : contentType;
                     case HeaderContentLength: return body == null ? null : body.Length.ToString();
                     default: return base.GetKnownRequestHeader(index);
                 }
@@ -244,10 +246,27 @@ namespace Deduction.Tests
             return Post(form);
         }
 
+        /// <summary>Runs the page's client callback (ICallbackEventHandler) as CallServer does and answers its response text; the page's fields stay as they were.</summary>
+        public string Callback(string argument)
+        {
+            var form = new Dictionary<string, string>(Fields) { ["__CALLBACKID"] = "__Page", ["__CALLBACKPARAM"] = argument };
+            return Site.Proxy.Process("POST", Path, Query, cookie, Body(form)).Text;
+        }
+
+        /// <summary>Calls a page method of the page as an autocomplete extender does (JSON POST to Page.aspx/Method) and answers the JSON.</summary>
+        public string PageMethod(string method, string json)
+        {
+            return Site.Proxy.Process("POST", Path + "/" + method, "", cookie, Encoding.UTF8.GetBytes(json), "application/json; charset=utf-8").Text;
+        }
+
+        private static byte[] Body(Dictionary<string, string> form)
+        {
+            return Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value ?? ""))));
+        }
+
         private Response Post(Dictionary<string, string> form)
         {
-            string body = string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value ?? "")));
-            return Send("POST", Encoding.UTF8.GetBytes(body));
+            return Send("POST", Body(form));
         }
 
         private Response Send(string verb, byte[] body)
@@ -285,6 +304,7 @@ namespace Deduction.Tests
             foreach (Match select in Regex.Matches(html, "<select[^>]*>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 string name = Attribute(select.Value, "name");
+                names.Add(name);
                 var options = Regex.Matches(select.Groups[1].Value, "<option[^>]*>", RegexOptions.IgnoreCase).Cast<Match>().ToList();
                 var chosen = options.FirstOrDefault(o => Regex.IsMatch(o.Value, "selected", RegexOptions.IgnoreCase)) ?? options.FirstOrDefault();
                 if (name != null && chosen != null)
