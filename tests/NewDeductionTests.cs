@@ -50,12 +50,12 @@ namespace Deduction.Tests
             page.Set("hdnIsChallanModified", "1");
         }
 
-        /// <summary>Clicks Save and answers the page's alerts.</summary>
-        public static string Save(Browser page)
+        /// <summary>Clicks Save (or that button) and answers the alerts that the server registered.</summary>
+        public static string Save(Browser page, string button = "btnSave")
         {
-            page.Submit("btnSave");
+            page.Submit(button);
             Assert.True(page.Last.Error == null, page.Last.Error);
-            return string.Join("\n", Regex.Matches(page.Last.Text, @"alert\('((?:[^'\\]|\\.)*)'\);").Cast<Match>().Select(m => m.Groups[1].Value));
+            return string.Join("\n", Regex.Matches(page.Last.Text, @"(?<=[;\n])alert\('((?:[^'\\]|\\.)*)'\);").Cast<Match>().Select(m => m.Groups[1].Value));
         }
 
         private static long Count(string where)
