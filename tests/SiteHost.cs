@@ -190,6 +190,18 @@ namespace Deduction.Tests
             }
         }
 
+        /// <summary>Runs SQL on the site's database (the one web/web.config names), for data that a test makes.</summary>
+        public static void Sql(string sql)
+        {
+            string config = File.ReadAllText(Path.Combine(Root, "web", "web.config"));
+            using (var connection = new Npgsql.NpgsqlConnection(Regex.Match(config, "connectionString=\"([^\"]*)\"").Groups[1].Value))
+            using (var command = new Npgsql.NpgsqlCommand(sql, connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
         /// <summary>The query string that opens the page for a form ("Form26") and quarter ("Quarter1").</summary>
         public static string PageQuery(string form, string quarter)
         {
