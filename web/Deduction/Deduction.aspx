@@ -269,15 +269,20 @@ function NewPartPayment() {
     return false;
 }
 
-// Search: the values of the ticked sections (each box carries its item's value), as "a,b,".
+// Search: the ticked sections as "194A,194C," in txtSection (the name before " - " in each label, which
+// LoadDeductions sends to the search) and their IDs (each box's value) in hdnSectionIDs.
 function SetSection() {
-    var list = $c('chkSections'), boxes, text = '';
+    var list = $c('chkSections'), boxes, label, names = '', ids = '';
     if (!list) return;
     boxes = list.getElementsByTagName('input');
-    for (var i = 0; i < boxes.length; i++)
-        if (boxes[i].checked) text += boxes[i].value + ',';
-    setVal('txtSection', text);
-    setVal('hdnSectionIDs', text);
+    for (var i = 0; i < boxes.length; i++) {
+        if (!boxes[i].checked) continue;
+        label = boxes[i].parentNode.getElementsByTagName('label')[0];
+        names += (label ? label.textContent.split(' - ')[0] : boxes[i].value) + ',';
+        ids += boxes[i].value + ',';
+    }
+    setVal('txtSection', names);
+    setVal('hdnSectionIDs', ids);
 }
 // The PAN reference box is used only with the "PAN Reference No." choice.
 function TogglePANRefNo() {
