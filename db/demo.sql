@@ -68,3 +68,15 @@ INSERT INTO deduction (deductionid, partpaymentid, branchid, formtype, quarter, 
 SELECT setval('deduction_deductionid_seq', 3);
 
 INSERT INTO challandeductionlink (challanid, deductionid, branchid) VALUES (1, 1, 1);
+
+-- 26Q, quarter 2: twelve deductions of the zonal office (more than one page of the list, 10 rows) and one of the
+-- market branch; Kiran D'Souza has no PAN but a PAN reference number.
+INSERT INTO deductee (deducteeid, branchid, serialno, name, pan, panreference) VALUES (601, 1, 5, 'Kiran D''Souza', 'PANAPPLIED', 'PR0601');
+SELECT setval('deductee_deducteeid_seq', (SELECT max(deducteeid) FROM deductee));
+INSERT INTO deduction (deductionid, partpaymentid, branchid, rtbranchid, formtype, quarter, serialno, deducteeid, sectionid, paymentmade, paymentdate,
+                       incometaxrate, incometax, taxdeductedrate, taxdeducted, deducteddate, originalpaymentmade, originalincometax, originaltaxdeducted, referenceno)
+SELECT 600 + n, 600 + n, 1, 1, 2, 2, n, (ARRAY[2, 3, 4, 601])[n % 4 + 1], (ARRAY[3, 4, 7])[n % 3 + 1], 1000 * n, date '2019-07-01' + n,
+       10, 100 * n, 10, 100 * n, date '2019-07-01' + n, 1000 * n, 100 * n, 100 * n, 'R-2' || lpad(n::text, 3, '0')
+FROM generate_series(1, 12) n
+UNION ALL SELECT 613, 613, 2, 2, 2, 2, 1, 5, 3, 7000, '2019-08-15', 10, 700, 10, 700, '2019-08-15', 7000, 700, 700, 'R-2101';
+SELECT setval('deduction_deductionid_seq', (SELECT max(deductionid) FROM deduction));

@@ -271,6 +271,7 @@ namespace Deduction.Tests
             foreach (Match select in Regex.Matches(html, "<select[^>]*>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 string name = Attribute(select.Value, "name");
+                names.Add(name);
                 var options = Regex.Matches(select.Groups[1].Value, "<option[^>]*>", RegexOptions.IgnoreCase).Cast<Match>().ToList();
                 var chosen = options.FirstOrDefault(o => Regex.IsMatch(o.Value, "selected", RegexOptions.IgnoreCase)) ?? options.FirstOrDefault();
                 if (name != null && chosen != null)
