@@ -48,7 +48,7 @@ namespace Jalsano.Framework
         private static SessionHelper Load(string loginName, string branchCode, string finYear)
         {
             DataTable user = Db.Table("SELECT userid, issuperadmin, isbranchadmin, isactive FROM users WHERE loginname = @login", "@login", loginName);
-            DataTable branch = Db.Table("SELECT branchid, branchname, COALESCE(parentbranchid, 0) AS parentbranchid FROM companybranch WHERE branchcode = @code", "@code", branchCode);
+            DataTable branch = Db.Table("SELECT branchid, branchname, COALESCE(parentbranchid, branchid) AS parentbranchid FROM companybranch WHERE branchcode = @code", "@code", branchCode);
             if (user.Rows.Count == 0 || branch.Rows.Count == 0)
             {
                 throw new InvalidOperationException("The sign-in user or branch named in web.config is not in the database.");
