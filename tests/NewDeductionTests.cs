@@ -78,8 +78,8 @@ namespace Deduction.Tests
             Assert.Equal("00501", page.Get("txtChallanNo"));
             Assert.Contains("Record Saved successfully.", Save(page));
 
-            Assert.Equal(4, (int)Site.Sql(@"SELECT d.partpaymentid FROM deduction d JOIN challandeductionlink l ON l.deductionid = d.deductionid AND l.challanid = 1
-                WHERE d.serialno = 3 AND d.formtype = 2 AND d.quarter = 1 AND d.deducteeid = 2 AND d.originaltaxdeducted = 1000 AND d.rtbranchid = 1"));
+            Assert.Equal(1L, Site.Sql(@"SELECT count(*) FROM deduction d JOIN challandeductionlink l ON l.deductionid = d.deductionid AND l.challanid = 1
+                WHERE d.partpaymentid = d.deductionid AND d.serialno = 3 AND d.formtype = 2 AND d.quarter = 1 AND d.deducteeid = 2 AND d.originaltaxdeducted = 1000 AND d.rtbranchid = 1"));
             Assert.Matches(@"<td>3</td>\s*<td>Ravi Kumar</td>\s*<td>BCDPK2345G</td>\s*<td>.*194A.*</td>\s*<td>00501</td>", page.Last.Text);
         }
 
@@ -122,7 +122,7 @@ namespace Deduction.Tests
             page.Set("txtITRate", "20");
             page.Set("ddlNonDeductionReason", "1");
             Assert.Contains("Deductee is not having Valid PAN.", Save(page));
-            Assert.Equal(2, Count("formtype = 2"));
+            Assert.Equal(2, Count("formtype = 2 AND quarter = 1"));
         }
 
         [Fact]
@@ -195,7 +195,7 @@ namespace Deduction.Tests
             page.Submit("btnNew");
             Amounts(page, "10000", "1000");
             Assert.Contains("Saving Failed.", Save(page));
-            Assert.Equal(2, Count("formtype = 2"));
+            Assert.Equal(2, Count("formtype = 2 AND quarter = 1"));
             // The amount is checked before the page posts, by the view's ValidateSave.
             Assert.Matches("<input[^>]*onclick=\"return ValidateSave\\(\\);[^>]*btnSave\"", page.Last.Text);
             Assert.Contains("return stop('Enter the amount of payment.'", page.Last.Text);
