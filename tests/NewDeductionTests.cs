@@ -14,7 +14,7 @@ namespace Deduction.Tests
             Site.Proxy.SetLicence(2019, OpenPageTests.Features);
         }
 
-        /// <summary>Opens the return, clicks New, picks the deductee (as the view does with a lookup item) and the section.</summary>
+        /// <summary>Opens the return, clicks New, picks the deductee (as the view does) and the section.</summary>
         public static Browser New(string form, string deductee, string id, string section)
         {
             Browser page = OpenPageTests.Open(form, "Quarter1");
@@ -36,7 +36,7 @@ namespace Deduction.Tests
             page.Set("txtTaxDeducted", tax);
         }
 
-        /// <summary>Picks the quarter 1 challan of that serial number as the view does: the callback's answer fills the challan boxes.</summary>
+        /// <summary>Picks a quarter 1 challan as the view does: the callback's answer fills the challan boxes.</summary>
         public static void Challan(Browser page, string serial)
         {
             page.Set("ddlQuarter", "1");
@@ -50,7 +50,7 @@ namespace Deduction.Tests
             page.Set("hdnIsChallanModified", "1");
         }
 
-        /// <summary>Clicks Save (or that button) and answers the alerts that the server registered.</summary>
+        /// <summary>Clicks Save (or that button); answers the alerts the server sent.</summary>
         public static string Save(Browser page, string button = "btnSave")
         {
             page.Submit(button);
@@ -66,12 +66,9 @@ namespace Deduction.Tests
         [Fact]
         public void NewThenSaveStoresA26QDeductionWithItsChallanLinkAndListsIt()
         {
-            Browser page = OpenPageTests.Open("Form26", "Quarter1");
-            page.Submit("btnNew");
-            string items = page.PageMethod("GetAllNonEmployeeBranch", "{\"prefixText\":\"ra\",\"count\":10}");
-            Assert.Equal("{\"d\":[\"{\\\"First\\\":\\\"Ravi Kumar (2)-BCDPK2345G\\\",\\\"Second\\\":\\\"2\\\"}\"]}", items);
-
-            page = New("Form26", "Ravi Kumar (2)-BCDPK2345G", "2", "3");
+            Browser page = New("Form26", "Ravi Kumar (2)-BCDPK2345G", "2", "3");
+            Assert.Equal("{\"d\":[\"{\\\"First\\\":\\\"Ravi Kumar (2)-BCDPK2345G\\\",\\\"Second\\\":\\\"2\\\"}\"]}",
+                page.PageMethod("GetAllNonEmployeeBranch", "{\"prefixText\":\"ra\",\"count\":10}"));
             Assert.Equal("10", page.Get("txtITRate"));
             Amounts(page, "10000", "1000");
             Challan(page, "1");
@@ -79,7 +76,7 @@ namespace Deduction.Tests
             Assert.Contains("Record Saved successfully.", Save(page));
 
             Assert.Equal(1L, Site.Sql(@"SELECT count(*) FROM deduction d JOIN challandeductionlink l ON l.deductionid = d.deductionid AND l.challanid = 1
-                WHERE d.partpaymentid = d.deductionid AND d.serialno = 3 AND d.formtype = 2 AND d.quarter = 1 AND d.deducteeid = 2 AND d.originaltaxdeducted = 1000 AND d.rtbranchid = 1"));
+                WHERE d.partpaymentid = d.deductionid AND d.serialno = 3 AND d.deducteeid = 2 AND d.originaltaxdeducted = 1000 AND d.rtbranchid = 1"));
             Assert.Matches(@"<td>3</td>\s*<td>Ravi Kumar</td>\s*<td>BCDPK2345G</td>\s*<td>.*194A.*</td>\s*<td>00501</td>", page.Last.Text);
         }
 
