@@ -7,6 +7,7 @@ CREATE TABLE companybranch (
     parentbranchid integer REFERENCES companybranch,
     iszoro boolean NOT NULL DEFAULT false,            -- a reporting (zonal/regional) branch
     isexcludechallan boolean NOT NULL DEFAULT false,
+    ismigrated boolean NOT NULL DEFAULT false,        -- its data moved to another branch (deduction transfer)
     glcode varchar(20) NOT NULL DEFAULT ''
 );
 
