@@ -68,3 +68,17 @@ INSERT INTO deduction (deductionid, partpaymentid, branchid, formtype, quarter, 
 SELECT setval('deduction_deductionid_seq', 3);
 
 INSERT INTO challandeductionlink (challanid, deductionid, branchid) VALUES (1, 1, 1);
+
+-- Branch inputs: payments that BR002 reported to its reporting branch ZO001 for 26Q (the last one deleted by the branch),
+-- and the contract of Global Consultants for 194C under its lower-deduction certificate.
+UPDATE deductee SET taxrate = 1, taxratelimit = 100000 WHERE deducteeid = 4;
+INSERT INTO certdetail (certdetailid, deducteeid, sectionid, certno, validfrom, validto) VALUES (1, 4, 4, 'LDC1900004', '2019-05-01', '2020-03-31');
+SELECT setval('certdetail_certdetailid_seq', 1);
+
+INSERT INTO reportpayment (reportpaymentid, branchid, frombranchid, formtype, deducteeid, sectionid, bglcodeid, billnumber, billdate,
+                           paymentamount, excludeservicetax, servicetax, thresholdlimit, createdon, isdeleted) VALUES
+    (1, 1, 2, 2, 2, 3, 1, 'INV-2001', '2019-06-03', 12000, 12000, 0, 5000, '2019-06-05', false),
+    (2, 1, 2, 2, 4, 4, 2, 'INV-2002', '2019-06-10', 50000, 50000, 0, 30000, '2019-06-12', false),
+    (3, 1, 2, 2, 3, 4, 2, 'INV-2003', '2019-06-18', 8000, 8000, 0, 30000, '2019-06-20', false),
+    (4, 1, 2, 2, 2, 3, 1, 'INV-1999', '2019-05-28', 3000, 3000, 0, 5000, '2019-05-30', true);
+SELECT setval('reportpayment_reportpaymentid_seq', 4);
