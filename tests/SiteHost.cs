@@ -41,6 +41,12 @@ namespace Deduction.Tests
             SessionHelper.SignIn = () => new[] { user, branch, year };
         }
 
+        /// <summary>Runs SQL on the site's database, as the program's other screens change it; answers the first value.</summary>
+        public string Sql(string sql)
+        {
+            return Convert.ToString(Db.Scalar(sql));
+        }
+
         public Response Process(string verb, string path, string query, string cookie, byte[] body)
         {
             var request = new WorkerRequest(verb, path, query, cookie, body);
