@@ -25,9 +25,10 @@ namespace Deduction.Tests
         public void TheLicenceThatShipsRefusesThePage()
         {
             Site.Proxy.SetLicence(2019, new string[0]);
-            Response response = Open("Form26", "Quarter1").Last;
-            Assert.True(302 == response.Status, response.Text);
-            Assert.EndsWith("/Shared/Home.aspx", response.Header("Location"));
+            Browser page = Open("Form26", "Quarter1");
+            Assert.True(302 == page.Last.Status, page.Last.Text);
+            Assert.EndsWith("/Shared/Home.aspx", page.Last.Header("Location"));
+            Assert.Equal("{\"d\":[]}", page.PageMethod("GetAllNonEmployeeBranch", "{\"prefixText\":\"ra\",\"count\":10}"));
         }
 
         [Fact]
