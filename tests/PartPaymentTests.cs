@@ -18,13 +18,11 @@ namespace Deduction.Tests
         /// <summary>Deduction 2 as Edit fills the form, Part Payment ticked (the view's "DeductionDetail" postback), then the Part Payment view.</summary>
         private static Browser PartPayments()
         {
-            Browser page = NewDeductionTests.New("Form26", "Meena Traders (3)-PANNOTAVBL", "3", "4");
-            NewDeductionTests.Amounts(page, "50000", "10000", "20/05/2019");
-            page.Set("txtITRate", "20");
-            foreach (var field in new[] { "hdnDeductionID:2", "hdnPartPaymentID:2", "hdnSectionID:4", "hdnPaymentMade:50000", "hdnIT:10000", "hdnSur:0", "hdnEduCess:0", "hdnTaxDeducted:10000" })
-            {
-                page.Set(field.Split(':')[0], field.Split(':')[1]);
-            }
+            Browser page = OpenPageTests.Open("Form26", "Quarter1");
+            page.Submit("btnClear");
+            Match tr = Regex.Match(page.Last.Text, "<tr>(?:(?!</tr>).)*Meena Traders(?:(?!</tr>).)*</tr>", RegexOptions.Singleline);
+            page.Click(Regex.Match(tr.Value, "__doPostBack\\(&#39;([^&]*\\$lnkEdit)&#39;").Groups[1].Value);
+            Assert.True(page.Last.Error == null, page.Last.Error);
             page.Fields[page.Name("chkPartPayment")] = "on";
             page.Click("", "DeductionDetail");
             page.Submit("btnPartPayment");
