@@ -9,7 +9,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
     public partial class DeductionFacade
     {
         /// <summary>Whether the CBS file already took a payment of this date: one of the rows of the daily report is marked generated.</summary>
-        public bool IsFlatFileGenerated(int branchID, int formType, int quarter, DateTime date) 
+        public bool IsFlatFileGenerated(int branchID, int formType, int quarter, DateTime date)
         {
             return Convert.ToBoolean(Db.Scalar(@"
                 SELECT EXISTS (SELECT 1 FROM deduction
@@ -25,7 +25,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// PARENTBRANCHCODE that of the branch whose return holds it; ISZORO (1/0) says whether the paying branch is a
         /// reporting branch. Net payable is the amount excluding service tax plus the service tax less the tax deducted.
         /// </summary>
-        public DataSet GetDailyReportOnPayment(int branchID, int formType, int quarter, DateTime date, short reportType) 
+        public DataSet GetDailyReportOnPayment(int branchID, int formType, int quarter, DateTime date, short reportType)
         {
             DataTable table = Db.Table(@"
                 SELECT d.serialno, p.glcode AS parentbranchcode, b.glcode AS branchcode, e.name,
@@ -50,7 +50,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         }
 
         /// <summary>Marks the deductions (IDs joined by commas) as taken into a CBS file.</summary>
-        public void UpdateGenerateStatus(string deductionIDs) 
+        public void UpdateGenerateStatus(string deductionIDs)
         {
             Db.Execute("UPDATE deduction SET isflatfilegenerated = true WHERE deductionid = ANY (string_to_array(@ids, ',')::integer[])",
                 "@ids", deductionIDs);

@@ -58,7 +58,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             };
         }
 
-        public List<Deduction> GetDeductionDetails(int pageIndex, int pageSize, int branchID, int formType, int quarter, bool showLowerBranches, int serialNo, string name, int panStatus, string sections, double amountFrom, double amountTo, DateTime paidFrom, DateTime paidTo, double taxFrom, double taxTo, DateTime taxDateFrom, DateTime taxDateTo, bool isAccessByUser, int nonDeductionReason, string referenceNo, int entryType, string direction, bool abConcept, int hoBranchID, bool isZoClick, string rtBranchCode, string accountNo, string uniqueReferenceNo, string panReferenceNo) 
+        public List<Deduction> GetDeductionDetails(int pageIndex, int pageSize, int branchID, int formType, int quarter, bool showLowerBranches, int serialNo, string name, int panStatus, string sections, double amountFrom, double amountTo, DateTime paidFrom, DateTime paidTo, double taxFrom, double taxTo, DateTime taxDateFrom, DateTime taxDateTo, bool isAccessByUser, int nonDeductionReason, string referenceNo, int entryType, string direction, bool abConcept, int hoBranchID, bool isZoClick, string rtBranchCode, string accountNo, string uniqueReferenceNo, string panReferenceNo)
         {
             object[] parameters = SearchParameters(branchID, formType, quarter, showLowerBranches, serialNo, name, panStatus, sections, amountFrom, amountTo, paidFrom, paidTo, taxFrom, taxTo, taxDateFrom, taxDateTo, nonDeductionReason, referenceNo, entryType, abConcept, hoBranchID, isZoClick, rtBranchCode, accountNo, uniqueReferenceNo, panReferenceNo);
             string order = direction == "DESC" ? "DESC" : "ASC";

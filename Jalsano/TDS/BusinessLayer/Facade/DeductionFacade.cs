@@ -14,18 +14,18 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             return date == Common.DefaultDate ? (object)null : date;
         }
 
-        public List<TaxSections> GetTaxSections(int branchID, int formType, int quarter) 
+        public List<TaxSections> GetTaxSections(int branchID, int formType, int quarter)
         {
             return Map.List<TaxSections>(Db.Table("SELECT sectionid, sectionname, shortdesc, taxname, description FROM taxsection WHERE formtype = @f ORDER BY sectionname",
                 "@f", formType));
         }
 
-        public DataTable GetCountries() 
+        public DataTable GetCountries()
         {
             return Db.Table("SELECT countryname, countrycode FROM country ORDER BY countryname");
         }
 
-        public DataTable GetRemittances() 
+        public DataTable GetRemittances()
         {
             return Db.Table("SELECT particulars, id FROM remittance ORDER BY id");
         }

@@ -8,7 +8,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public partial class TDSRateFacade
     {
-        public List<TDSRate> GetBGLCodeFENNORIX(int formID) 
+        public List<TDSRate> GetBGLCodeFENNORIX(int formID)
         {
             return Map.List<TDSRate>(Db.Table("SELECT bglcodeid, bglcode, sectionid FROM bglcode WHERE formtype = @f ORDER BY bglcode", "@f", formID));
         }
