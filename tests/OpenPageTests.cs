@@ -40,6 +40,7 @@ namespace Deduction.Tests
             Assert.Contains(">194A - Interest</option>", page.Last.Text);
             Assert.Contains(">Q1</option>", page.Last.Text);
             Assert.Contains("NO DEDUCTION U/S 197A", page.Last.Text);
+            Assert.Contains("Form26Q -> Quarter1 ->  Deduction Details", page.Last.Text);
 
             string html = page.Submit("btnClear").Text;
             Assert.True(page.Last.Error == null, page.Last.Error);
@@ -47,6 +48,19 @@ namespace Deduction.Tests
             Assert.Contains("Meena Traders", html);
             Assert.DoesNotContain("Asha Verma", html);
             Assert.Contains("DeductionTotal : Rs. 12000", html);
+        }
+
+        [Theory]
+        [InlineData("Form24", "Income Tax")]
+        [InlineData("Form27", "Grossing Up")]
+        [InlineData("Form27E", "Tax Collected Date")]
+        public void EachFormOpensWithItsOwnFields(string form, string label)
+        {
+            Site.Proxy.SetLicence(2019, Features);
+            Browser page = Open(form, "Quarter4");
+            Assert.True(page.Last.Error == null, page.Last.Error);
+            Assert.Contains(form + "Q -> Quarter4", page.Last.Text);
+            Assert.Contains(label, page.Last.Text);
         }
 
         [Fact]
