@@ -61,7 +61,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 "@paid1", deduction.PaymentMade, "@itrate1", deduction.IncomeTaxRate, "@it1", deduction.IncomeTax,
                 "@surrate1", deduction.SurchargeRate, "@sur1", deduction.Surcharge, "@cessrate1", deduction.EducationCessRate,
                 "@cess1", deduction.EducationCess, "@taxrate1", deduction.TaxDeductedRate, "@tax1", deduction.TaxDeducted,
-                "@deducted1", deduction.DeductedDate == Common.DefaultDate ? (object)null : deduction.DeductedDate,
+                "@deducted1", Date(deduction.DeductedDate),
                 "@reason1", deduction.NonDeductionReason, "@excludest1", deduction.ExcludeST, "@st1", deduction.ServiceTax,
                 "@included1", deduction.IsIncludedDeduction, "@cert1", deduction.CertDetailID, "@certno1", deduction.CertNo ?? "",
                 "@paid2", paymentMade, "@itrate2", rate, "@it2", rateAmount, "@surrate2", secondSurchargeRate, "@sur2", secondSurcharge,

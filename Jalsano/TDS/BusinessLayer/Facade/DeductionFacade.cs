@@ -8,8 +8,8 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public partial class DeductionFacade
     {
-        /// <summary>A date filter: the default date means none.</summary>
-        private static object Date(DateTime date)
+        /// <summary>A date parameter: the default date means none (NULL).</summary>
+        internal static object Date(DateTime date)
         {
             return date == Common.DefaultDate ? (object)null : date;
         }

@@ -34,7 +34,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             {
                 "@branch", branchID, "@form", formType, "@branchname", branchName ?? "", "@branchcode", branchCode ?? "",
                 "@vendorname", vendorName ?? "", "@vendorpan", vendorPAN ?? "", "@amountfrom", amountFrom, "@amountto", amountTo,
-                "@bglcode", bglCode ?? "", "@created", creationDate == Common.DefaultDate ? (object)null : creationDate
+                "@bglcode", bglCode ?? "", "@created", DeductionFacade.Date(creationDate)
             };
         }
 
