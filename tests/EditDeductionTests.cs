@@ -27,7 +27,7 @@ namespace Deduction.Tests
         }
 
         /// <summary>Clicks the command link (Edit, View, Delete, Print) of the listed row that shows the text.</summary>
-        private static string Command(Browser page, string row, string command)
+        public static string Command(Browser page, string row, string command)
         {
             Match tr = Regex.Match(page.Last.Text, "<tr>(?:(?!</tr>).)*" + row + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline);
             string target = Regex.Match(tr.Value, "__doPostBack\\(&#39;([^&]*\\$lnk" + command + ")&#39;").Groups[1].Value;

@@ -20,9 +20,7 @@ namespace Deduction.Tests
         {
             Browser page = OpenPageTests.Open("Form26", "Quarter1");
             page.Submit("btnClear");
-            Match tr = Regex.Match(page.Last.Text, "<tr>(?:(?!</tr>).)*Meena Traders(?:(?!</tr>).)*</tr>", RegexOptions.Singleline);
-            page.Click(Regex.Match(tr.Value, "__doPostBack\\(&#39;([^&]*\\$lnkEdit)&#39;").Groups[1].Value);
-            Assert.True(page.Last.Error == null, page.Last.Error);
+            EditDeductionTests.Command(page, "Meena Traders", "Edit");
             page.Fields[page.Name("chkPartPayment")] = "on";
             page.Click("", "DeductionDetail");
             page.Submit("btnPartPayment");
