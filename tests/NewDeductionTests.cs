@@ -74,11 +74,18 @@ namespace Deduction.Tests
             Amounts(page, "10000", "1000");
             Challan(page, "1");
             Assert.Equal("00501", page.Get("txtChallanNo"));
+            page.Set("txtReferenceNo", "REF-77");
             Assert.Contains("Record Saved successfully.", Save(page));
 
             Assert.Equal(1L, Site.Sql(@"SELECT count(*) FROM deduction d JOIN challandeductionlink l ON l.deductionid = d.deductionid AND l.challanid = 1
                 WHERE d.partpaymentid = d.deductionid AND d.serialno = 3 AND d.deducteeid = 2 AND d.originaltaxdeducted = 1000 AND d.rtbranchid = 1"));
             Assert.Matches(@"<td>3</td>\s*<td>Ravi Kumar</td>\s*<td>BCDPK2345G</td>\s*<td>.*194A.*</td>\s*<td>00501</td>", page.Last.Text);
+
+            // The Reference No. entered with it finds it in the search.
+            page.Set("txtSearchReferenceNo", "REF-77");
+            page.Submit("btnSearch");
+            Assert.Matches(@"<td>3</td>\s*<td>Ravi Kumar</td>", page.Last.Text);
+            Assert.Contains("lblGridStatus\">Showing 1-1 of 1 ", page.Last.Text);
         }
 
         [Fact]

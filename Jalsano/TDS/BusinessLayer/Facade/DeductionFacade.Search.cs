@@ -36,7 +36,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                   AND (@taxfrom = 0 OR d.taxdeducted >= @taxfrom) AND (@taxto = 0 OR d.taxdeducted <= @taxto)
                   AND (@taxdatefrom::date IS NULL OR d.deducteddate >= @taxdatefrom) AND (@taxdateto::date IS NULL OR d.deducteddate <= @taxdateto)
                   AND (@reason < 0 OR d.nondeductionreason = @reason)
-                  AND (@refno = '' OR d.referenceno = @refno OR e.custreferenceno = @refno)
+                  AND (@refno = '' OR d.additionalfield1 = @refno OR d.referenceno = @refno OR e.custreferenceno = @refno)
                   AND (@entrytype < 0 OR d.entrytype = @entrytype)
                   AND (@rtbranch = '' OR d.rtbranchid IN (SELECT branchid FROM companybranch WHERE upper(branchcode) = upper(@rtbranch)))
                   AND (@accno = '' OR e.accountno = @accno)
