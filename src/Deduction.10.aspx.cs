@@ -22,24 +22,26 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
 {
     /// <summary>
     /// The static fields below are shared by every request and every user in the application
-    /// domain, not held per page instance.
+    /// domain, not held per page instance. The branch codes and ids that depend on the user are
+    /// worked out on each load, and the click flags and the row count are kept in the page's view
+    /// state.
     /// </summary>
     public String formType = string.Empty;
     static double ITRate = 0;
     static bool IsSYNORO = false;
-    public static bool isVendorClick = false; 
-    private static bool isZoClick = false;
+    public bool isVendorClick { get { return Convert.ToBoolean(ViewState["isVendorClick"]); } set { ViewState["isVendorClick"] = value; } }
+    private bool isZoClick { get { return Convert.ToBoolean(ViewState["isZoClick"]); } set { ViewState["isZoClick"] = value; } }
 
-    private static string HoBranchCode = "0";
+    private string HoBranchCode = "0";
     private static string OPBranchCode = "0";
     private static string SPBranchCode = "0";
     private static string CGBranchCode = "0";
     private static string[] OtherBranchCode = null;
     private static string VendorBranchCode = "0";
-    private static string ST27QBranchCode = "0";
+    private string ST27QBranchCode = "0";
 
-    private static int ST27QBranchID = 0;
-    private static int VendorBranchID = 0;
+    private int ST27QBranchID = 0;
+    private int VendorBranchID = 0;
 
     FormType _formType = FormType.Form24;
     Quarter _quarter = Quarter.Quarter1;
@@ -47,7 +49,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
     /// <summary>
     /// Total Row Count
     /// </summary>
-    static int totalRowCount = 0;
+    int totalRowCount { get { return Convert.ToInt32(ViewState["totalRowCount"]); } set { ViewState["totalRowCount"] = value; } }
 
     /// <summary>
     /// branch index from collection branch
@@ -178,8 +180,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             txtPANRefNo.Text = string.Empty;
         }
         LoadDeductions(1, 10);
-        // totalRowCount is the static value filled in by LoadDeductions, so this call must follow
-        // it.
+        // totalRowCount is the value filled in by LoadDeductions, so this call must follow it.
         UpdateStatus(1, totalRowCount, 10);
         txtSearchName.Focus();
         hdnIsSearchParameterChanged.Value = "0";
@@ -470,7 +471,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
     {
         // The PAN is taken as the last 10 characters of the name box. Text of 10 characters or
         // fewer yields an empty PAN, and no certificate number is then fetched.
-        hdnPAN.Value = txtName.Text.Trim().Length > 10 ? txtName.Text.Substring(txtName.Text.Length - 10, 10) : "";
+        hdnPAN.Value = txtName.Text.Trim().Length > 10 ? txtName.Text.Trim().Substring(txtName.Text.Trim().Length - 10, 10) : "";
         // These placeholder values are excluded because they are not real PANs.
         if (hdnPAN.Value == "PANNOTAVBL" || hdnPAN.Value == "PANINVALID" || hdnPAN.Value == "PANAPPLIED")
         {
@@ -632,7 +633,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         {
             // The file holds comma-separated codes compared exactly, so spaces or line breaks
             // around a code stop it from matching. ST27QBranchCode is changed only on a match,
-            // which means an earlier value persists otherwise.
+            // so otherwise it keeps the value this load read from the settings.
             string[] branchCodes = File.ReadAllText(tempFilePath).Split(',').ToArray();
             if (branchCodes.Count() > 0)
             {

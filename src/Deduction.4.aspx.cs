@@ -130,7 +130,10 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         // The last-but-one argument tells GenerateCBSFiles which table is the
                         // ISZORO=1 set. Only the file names, not full paths, are kept for the zip
                         // list, so CreateZipFile resolves them against targetFolderPath.
-                        GenerateCBSFiles(item, out lstFileNames, out sbData, item.TableName == "TABLEZORO", branchCode);
+                        lock (CBSTransLock)
+                        {
+                            GenerateCBSFiles(item, out lstFileNames, out sbData, item.TableName == "TABLEZORO", branchCode);
+                        }
                         foreach (string fileN in lstFileNames)
                         {
                             FileInfo fInfo_ = new FileInfo(fileN);

@@ -21,6 +21,12 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     #region Added For CBS
 
     /// <summary>
+    /// Held while GenerateCBSFiles reads and writes the running numbers in CBSTRANS.xml, which the
+    /// branches of a financial year share.
+    /// </summary>
+    private static readonly object CBSTransLock = new object();
+
+    /// <summary>
     /// Writes the core-system posting file for every row of reportTable. Each row gives up to four
     /// lines, and lines are cut into numbered .txt files, each closed by a control trailer. Rows
     /// that cannot be posted go to skippedBuilder instead.
@@ -129,6 +135,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         string checkDigitText = string.Empty;
         long amountSum = 0;
         long errorEntries = 0;
+        List<int> postedIDs = new List<int>();
 
         foreach (DataRow line in reportTable.AsEnumerable())
         {
@@ -161,6 +168,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             }
             else
             {
+                postedIDs.Add(line.Field<int>("DEDUCTIONID"));
                 #region Q1
 
                 var checkDigit = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == line.Field<string>("BGLCODE") + zoBranchcode);
@@ -370,11 +378,11 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                         // The running number advances only on lines of this leg, so it counts
                         // net-payable postings for the branch in the month.
                         incNo++;
-                        // Built from: zoBranchcode starting at index branchCode.Length - 4, the
-                        // transaction date as yyMMdd, the last four characters of branchCode,
-                        // "88", and the running number padded to four digits. A branch code
-                        // shorter than four characters throws here.
-                        string accountNumber = zoBranchcode.Substring(branchCode.Length - 4) + Common.ConvertToDateTime(txtTransDate.Text.Trim()).ToString("yyMMdd") + branchCode.Substring(branchCode.Length - 4) + "88" + GetPadString(4, '0', incNo.ToString(), true);
+                        // Built from: the last four characters of zoBranchcode, the transaction
+                        // date as yyMMdd, the last four characters of branchCode, "88", and the
+                        // running number padded to four digits. A branch code shorter than four
+                        // characters throws here.
+                        string accountNumber = zoBranchcode.Substring(zoBranchcode.Length - 4) + Common.ConvertToDateTime(txtTransDate.Text.Trim()).ToString("yyMMdd") + branchCode.Substring(branchCode.Length - 4) + "88" + GetPadString(4, '0', incNo.ToString(), true);
                         builder.Append(GetPadString(20, '0', accountNumber, true));
                         builder.Append(GetRepeatedString(112, ' '));
                         builder.Append("L");
@@ -504,15 +512,13 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         // The store is saved even when no file was produced. In that case it keeps the same number
         // or gains a new zero row.
         dataTable.WriteXml(autoincrementFilePath);
-        // Generate status is updated only when at least one file was written. Every DEDUCTIONID in
-        // reportTable is sent in one comma-joined string.
+        // Generate status is updated only when at least one file was written. Every DEDUCTIONID of
+        // a row that was not skipped is sent in one comma-joined string.
         if (zipFiles.Count() > 0)
         {
             string deductionIDs = string.Join(",",
 
-                    reportTable.AsEnumerable()
-                        .Select(item => item.Field<int>("DEDUCTIONID"))
-                        .ToList()
+                    postedIDs
                         .ConvertAll<string>(item => item.ToString())
                         .ToArray());
 
@@ -542,7 +548,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
     /// <summary>
     /// Packs only the .txt files named in generatedFiles, then deletes them. destinaionFolder must
-    /// end with a separator, because the delete step joins it to the file name directly.
+    /// end with a separator, because the delete step joins it to the file name directly. When the
+    /// packing fails the streams are closed, the files are kept and the error goes to the caller.
     /// </summary>
     private void CreateZipFile(string fileName, string destinaionFolder, List<string> generatedFiles)
     {
@@ -553,6 +560,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             string reportFilePath = destinaionFolder + "\\" + fileName;
             FileStream fsOut = new FileStream(reportFilePath, FileMode.Create);
             ZipOutputStream zipStream = new ZipOutputStream(fsOut);
+            Stream s1 = null;
             try
             {
                 foreach (FileInfo fiFile in files)
@@ -560,7 +568,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     // Other .txt files already in the folder are left out of the archive.
                     if (generatedFiles.Exists(item => item == fiFile.Name))
                     {
-                        Stream s1 = new FileStream(fiFile.FullName, FileMode.Open);
+                        s1 = new FileStream(fiFile.FullName, FileMode.Open);
                         ZipEntry newEntry = new ZipEntry(fiFile.Name);
 
                         newEntry.IsCrypted = false;
@@ -572,10 +580,14 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     }
                 }
                 zipStream.Finish();
-                zipStream.Close();
             }
-            catch (Exception)
+            finally
             {
+                if (s1 != null)
+                {
+                    s1.Close();
+                }
+                zipStream.Close();
             }
             foreach (string txtFilePath in generatedFiles)
             {

@@ -79,46 +79,36 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
         Excel.Workbook excelBook = null;
 
-        excelBook = excelApp.Workbooks.Open(exportedFilepath,
-                    0, false, 5, "", "", true, Excel.XlPlatform.xlWindows,
-                    "\t", false, false, 0, true, 1, 0);
-
         Excel.Worksheet excelSheet = null;
-
-        excelSheet = (Excel.Worksheet)excelBook.Sheets["Daily Report"];
-
-        // The sheet must exist under the exact name "Daily Report" in the template workbook,
-        // otherwise the Sheets lookup throws before any cleanup runs.
-        excelSheet.Select(Type.Missing); //allows sheet to be written to
-        excelSheet.Cells[2, 1] = "Date :" + txtDate.Text;
-
-        var reportRange = excelSheet.get_Range("A5", Type.Missing);
-
-        var defaultView = reportTable.DefaultView;
-        defaultView.Sort = "SerialNo ASC";
-        DataTable sortedReportTable = defaultView.ToTable();
         try
         {
+            excelBook = excelApp.Workbooks.Open(exportedFilepath,
+                        0, false, 5, "", "", true, Excel.XlPlatform.xlWindows,
+                        "\t", false, false, 0, true, 1, 0);
+
+            excelSheet = (Excel.Worksheet)excelBook.Sheets["Daily Report"];
+
+            // The sheet must exist under the exact name "Daily Report" in the template workbook,
+            // otherwise the Sheets lookup throws.
+            excelSheet.Select(Type.Missing); //allows sheet to be written to
+            excelSheet.Cells[2, 1] = "Date :" + txtDate.Text;
+
+            var reportRange = excelSheet.get_Range("A5", Type.Missing);
+
+            var defaultView = reportTable.DefaultView;
+            defaultView.Sort = "SerialNo ASC";
+            DataTable sortedReportTable = defaultView.ToTable();
             // CopyFromRecordset is passed the unsorted table's row and column counts; this matches
-            // the sorted copy because ToTable keeps every row and column of the view. Any failure
-            // of the copy is swallowed, so the workbook is still saved and sent even if no rows
-            // were written.
+            // the sorted copy because ToTable keeps every row and column of the view. A failure of
+            // the copy or of the save goes to the caller once Excel is released below, so no
+            // workbook is sent that was not written.
             reportRange.CopyFromRecordset(ConvertToRecordset(sortedReportTable),
                                                         reportTable.Rows.Count, reportTable.Columns.Count);
-        }
-        catch
-        {
-        }
 
-        excelSheet.Rows.Borders.Weight = Excel.XlBorderWeight.xlThin;
-        excelSheet.Rows.Borders.LineStyle = Excel.XlLineStyle.xlContinuous;
-        excelSheet.Rows.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-        try
-        {
+            excelSheet.Rows.Borders.Weight = Excel.XlBorderWeight.xlThin;
+            excelSheet.Rows.Borders.LineStyle = Excel.XlLineStyle.xlContinuous;
+            excelSheet.Rows.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
             excelBook.Save();
-        }
-        catch
-        {
         }
         finally
         {
@@ -463,7 +453,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         var sections = hdnIsSearchActive.Value == "0" ? string.Empty : txtSection.Text.Trim();
         // A trailing comma left by the autocomplete is cut at the last comma, e.g. "194C,194J,"
         // gives "194C,194J".
-        sections = sections.IndexOf(',') > -1 ? sections.Substring(0, sections.LastIndexOf(',')) : sections;
+        sections = sections.EndsWith(",") ? sections.Substring(0, sections.LastIndexOf(',')) : sections;
         int deductionSerialNo = hdnIsSearchActive.Value == "0" ? -1 : (txtSearchDedSerialNo.Text.Trim() == string.Empty ? -1 : Common.ConvertToInt(txtSearchDedSerialNo.Text.Trim()));
         var deducteeName = hdnIsSearchActive.Value == "0" ? string.Empty : RemoveSpecialCharater(txtSearchName.Text.Trim());
 

@@ -427,10 +427,10 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 || toGetDetails.PAN.ToUpper() == "PANAPPLIED" ? "0" : "1";
             lblBGLCode.Text = toGetDetails.BGLCODE + " - " + toGetDetails.SECTIONNAME;
 
-            // In this branch the split headroom is measured against all earlier payments, not just
-            // those in the certificate window.
-            decimal excludingAmt = paymentMode == -1 ? hdnHasMultiplePayment.Value == "1" ? (CONLIMIT - TOT_EXISTING_PAYMENTS) : toGetDetails.EXCLUDESERVICETAX : Math.Ceiling(hdnHasMultiplePayment.Value == "1" ?
-                (CONLIMIT - TOT_EXISTING_PAYMENTS) : toGetDetails.EXCLUDESERVICETAX);
+            // When the payment is split, the first part is the headroom that the payments in the
+            // certificate window leave under the limit, as in the branch above.
+            decimal excludingAmt = paymentMode == -1 ? hdnHasMultiplePayment.Value == "1" ? (CONLIMIT - TOT_EXIST_NON_TDS_SAME_CERT) : toGetDetails.EXCLUDESERVICETAX : Math.Ceiling(hdnHasMultiplePayment.Value == "1" ?
+                (CONLIMIT - TOT_EXIST_NON_TDS_SAME_CERT) : toGetDetails.EXCLUDESERVICETAX);
             txtAmountOfPayment.Text = excludingAmt.ToString();
 
             txtCreditedDate.Text = DateTime.Now.ToString("dd/MM/yyyy");
@@ -522,8 +522,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
                 if (hdnHasMultiplePayment.Value == "1")
                 {
-                    // The overflow above CONLIMIT here uses all earlier payments.
-                    var paymentMade = TOT_EXISTING_PAYMENTS + toGetDetails.EXCLUDESERVICETAX - CONLIMIT;
+                    // The overflow above CONLIMIT, the rest of this payment after the first part.
+                    var paymentMade = TOT_EXIST_NON_TDS_SAME_CERT + toGetDetails.EXCLUDESERVICETAX - CONLIMIT;
                     hdnExcludeST.Value = Math.Round(toGetDetails.EXCLUDESERVICETAX - Convert.ToDecimal(txtExcludingTax.Text)).ToString();
                     hdnServiceTax.Value = Math.Abs(Math.Round(toGetDetails.SERVICETAX - Convert.ToDecimal(txtServiceTax.Text.Trim() == "" ? "0" : txtServiceTax.Text))).ToString();
                     // For an invalid PAN, the chosen reason is carried to the second part;
@@ -539,10 +539,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         {
                             if (txtRate.Text != "")
                             {
-                                // In this branch the second-part surcharge rate is fixed at 2
-                                // rather than taken from hdnSur.
-                                txtSecSurchargeRate.Text = "2";
-                                txtSecSurchargeAmount.Text = Math.Ceiling(Common.ConvertToDouble(txtRateAmount.Text) * 0.02).ToString();
+                                txtSecSurchargeRate.Text = hdnSur.Value;
+                                txtSecSurchargeAmount.Text = Math.Ceiling(Common.ConvertToDouble(Common.ConvertToDouble(txtRateAmount.Text) * Common.ConvertToDouble(hdnSur.Value) / 100)).ToString();
                             }
                         }
                         else

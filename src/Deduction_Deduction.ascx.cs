@@ -79,7 +79,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         if (_formType == FormType.Form27E)
         {
             deduction.CertDate = (txtCertDate.Text == "" ? Common.DefaultDate : Convert.ToDateTime(txtCertDate.Text));
-            deduction.ValueOfPurchase = Convert.ToDouble(txtTotalValueOfPurchase.Text);
+            deduction.ValueOfPurchase = Common.ConvertToDouble(txtTotalValueOfPurchase.Text);
             if (Convert.ToInt32(SessionHelper.Current.FinYear) >= 2017)
             {
                 deduction.Remarks1 = ddlDedNonRes.SelectedValue.ToString();
@@ -215,6 +215,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         {
             if (new DeductionFacade().DeleteDeductionDetails(deductionID, true))
             {
+                totalRowCount = totalRowCount > 0 ? totalRowCount - 1 : 0;
                 ShowAlertMessage("Data deleted successfully.");
                 //To ensure that at the time of deleting records on last page it doesn't throw 'no record found'
                 //After deleting control should be transfered to previous existing page

@@ -110,9 +110,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             else if (this.ddlNonDeductionReason.Items.IndexOf(this.ddlNonDeductionReason.Items.FindByValue("1")) == -1)
                 this.ddlNonDeductionReason.Items.Insert(1,new System.Web.UI.WebControls.ListItem("LOWER DEDUCTION/NO DEDUCTION U/S 197", "1"));
         }
-        // This checks the raw dropdown value, not sectionID, and inserts without first checking
-        // that reason "2" is absent.
-        if (Common.ConvertToInt(SessionHelper.Current.FinYear) >= 2017 && this.ddlSection.SelectedValue == "16")
+        if (Common.ConvertToInt(SessionHelper.Current.FinYear) >= 2017 && sectionID == "16" && this.ddlNonDeductionReason.Items.FindByValue("2") == null)
         {
             this.ddlNonDeductionReason.Items.Insert(2, new System.Web.UI.WebControls.ListItem("LOWER/NO DEDUCTION ON ACCOUNT OF BUSINESS OF OPERATION OF CALL CENTRE", "2"));
         }
@@ -131,10 +129,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
                     {
                         if (sectionID == "8" && this.txtName.Text != string.Empty)
                         {
-                            // The character four places after the first '-' in the name decides
-                            // the rate. Section 8 gets 1 when it is "P" or "H" and 2 otherwise.
-                            // With no '-' the offset is 3.
-                            if (this.txtName.Text.Substring((this.txtName.Text.IndexOf('-') + 4), 1) == "P" || this.txtName.Text.Substring((this.txtName.Text.IndexOf('-') + 4), 1) == "H")
+                            // The character four places after the last '-' in the name (the PAN's
+                            // fourth) decides the rate. Section 8 gets 1 when it is "P" or "H" and 2
+                            // otherwise, also when the name is too short to have it.
+                            if (this.txtName.Text.ElementAtOrDefault(this.txtName.Text.LastIndexOf('-') + 4) == 'P' || this.txtName.Text.ElementAtOrDefault(this.txtName.Text.LastIndexOf('-') + 4) == 'H')
                             {
                                 this.hdnITRate.Value = "1";
                                 this.txtITRate.Text = "1";

@@ -105,6 +105,20 @@ namespace Deduction.Tests
         }
 
         [Fact]
+        public void APaymentTaxedFromTheFirstRupeeIsSplitAtWhatItsCertificateHasLeft()
+        {
+            // The untaxed payment before the certificate is one crore, so the split passes it: 194C's surcharge is 10%.
+            EarlierPayments();
+            Site.Sql(@"UPDATE deduction SET paymentmade = 10000000, originalpaymentmade = 10000000 WHERE partpaymentid = 11;
+                UPDATE reportpayment SET maketdsfromfirstpayment = true WHERE reportpaymentid = 2; UPDATE taxsection SET surchargerate = 10 WHERE sectionid = 4");
+            Browser page = Select(OpenBranchInput(), "INV-2002");
+            page.Click("", "Select");
+            Assert.True(page.Last.Error == null, page.Last.Error);
+            Assert.Equal(new[] { "20000", "200", "30000", "600", "10.00" },
+                new[] { "txtAmountOfPayment", "txtIncomeTaxAmount", "txtPaymentMade", "txtRateAmount", "txtSecSurchargeRate" }.Select(id => Value(page, id)));
+        }
+
+        [Fact]
         public void AReportPaymentDeletedByTheBranchOrAlreadyTakenIsNotSaved()
         {
             EarlierPayments();

@@ -136,6 +136,23 @@ namespace Deduction.Tests
         }
 
         [Fact]
+        public void Section194NTakesItsRateFromThePANsHolderType()
+        {
+            // An individual's PAN (fourth letter P) takes 1%, after a name that holds a hyphen too.
+            Browser page = New("Form26", "Jean-Paul (2)-BCDPK2345G", "2", "8");
+            Assert.Equal("1", page.Get("txtITRate"));
+
+            // A name typed without its PAN takes 2%.
+            page.Set("txtName", "Raj");
+            page.Set("ddlSection", "7");
+            page.Click(page.Name("ddlSection"));
+            page.Set("ddlSection", "8");
+            page.Click(page.Name("ddlSection"));
+            Assert.True(page.Last.Error == null, page.Last.Error);
+            Assert.Equal("2", page.Get("txtITRate"));
+        }
+
+        [Fact]
         public void A15GOr15HUINBelongsToOneDeductee()
         {
             Site.Sql("UPDATE deduction SET nondeductionreason = 2, certno = 'G000000001' WHERE deductionid = 1");
@@ -210,6 +227,11 @@ namespace Deduction.Tests
             // The amount is checked before the page posts, by the view's ValidateSave.
             Assert.Matches("<input[^>]*onclick=\"return ValidateSave\\(\\);[^>]*btnSave\"", page.Last.Text);
             Assert.Contains("return stop('Enter the amount of payment.'", page.Last.Text);
+
+            // A 27EQ collection is saved with its value of purchase left empty.
+            page = New("Form27E", "Ravi Kumar (2)-BCDPK2345G", "2", "30");
+            Amounts(page, "10000", "100");
+            Assert.Contains("Record Saved successfully.", Save(page));
         }
     }
 }

@@ -84,6 +84,7 @@ namespace Deduction.Tests
             string summary = File.ReadAllText(Path.Combine(FlatFiles, "Zonal Office_ZO001_15062019_NoCheckDigit.txt"));
             Assert.Matches("\n13 +\\^Meena Traders +\\^-194C +\\^3000.00", summary);
             Assert.DoesNotContain("Ravi Kumar", summary);
+            Assert.Equal("11,12", Site.Sql("SELECT string_agg(serialno::text, ',' ORDER BY serialno) FROM deduction WHERE isflatfilegenerated"));
         }
 
         [Fact]

@@ -123,6 +123,7 @@ namespace Deduction.Tests
         {
             // The branch buttons are shown under the A/B concept (granted once the page is open: opening it so would
             // ask for a lump-sum deductor, which the demo data do not have).
+            Browser other = OpenPageTests.Open("Form26", "Quarter2");
             Site.Proxy.SetLicence(2019, OpenPageTests.Features.Concat(new[] { "ABConcept" }).ToArray());
             Assert.Equal(new[] { 607 }, Search("txtSearchAmountFrom", "7000", "txtSearchAmountTo", "7000"));
             page.Set("txtSearchAmountFrom", "7000");
@@ -130,6 +131,24 @@ namespace Deduction.Tests
             Assert.Equal(new[] { 613, 607 }.OrderBy(i => i), Press("btnSearchBranch").OrderBy(i => i));
             Press("btnShowAllBranch");
             Assert.Equal("Showing 1-10 of 13 [Page 1 of 2]", Status());
+
+            // Another user's Show All between two pages leaves this list as it was.
+            other.Submit("btnClear");
+            Press("btnNext");
+            Assert.Equal("Showing 11-13 of 13 [Page 2 of 2]", Status());
+        }
+
+        [Fact]
+        public void AnotherUsersSearchLeavesThisListsPagesAsTheyWere()
+        {
+            Press("btnClear");
+            Browser other = OpenPageTests.Open("Form26", "Quarter2");
+            other.Set("txtSearchName", "ravi");
+            other.Set("txtSearchAmountFrom", "5000");
+            other.Set("txtSearchAmountTo", "12000");
+            other.Submit("btnSearch");
+            Assert.Equal(new[] { 602, 601 }, Press("btnNext"));
+            Assert.Equal("Showing 11-12 of 12 [Page 2 of 2]", Status());
         }
 
         [Fact]
