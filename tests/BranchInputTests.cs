@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>Branch inputs (issue 8): at a reporting branch, the payments its branches reported are listed, searched and taken as deductions.</summary>
+    /// <summary>Branch inputs: at a reporting branch, the payments its branches reported are listed, searched and taken as deductions.</summary>
     public class BranchInputTests
     {
         private static readonly string[] Features = OpenPageTests.Features.Concat(new[] { "Form16BranchInput" }).ToArray();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>Editing, viewing, deleting and printing a listed deduction (issue 5).</summary>
+    /// <summary>Editing, viewing, deleting and printing a listed deduction.</summary>
     public class EditDeductionTests
     {
         /// <summary>Edit and Delete are offered; with branch input at the reporting branch, View and Print instead.</summary>
@@ -75,9 +75,9 @@ namespace Deduction.Tests
         {
             Browser page = List(Features);
             Command(page, "Ravi Kumar", "Edit");
-            string quarter = page.Fields.Keys.First(name => name.EndsWith("$ddlQuarter"));
-            page.Fields[quarter] = "-1";
-            page.Click(quarter);
+            string quarterField = page.Fields.Keys.First(name => name.EndsWith("$ddlQuarter"));
+            page.Fields[quarterField] = "-1";
+            page.Click(quarterField);
             Assert.Contains("Record Saved successfully.", page.Submit("btnSave").Text);
             Assert.Equal(0L, Site.Sql("SELECT count(*) FROM challandeductionlink WHERE deductionid = 1"));
             Assert.Equal("DEDCHADEL,DEDDETAILUPD", Site.Sql("SELECT string_agg(code, ',' ORDER BY code) FROM dataaudit"));

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>Entering a new deduction and saving it (issue 4).</summary>
+    /// <summary>Entering a new deduction and saving it.</summary>
     public class NewDeductionTests
     {
         public NewDeductionTests()

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>Opening the deduction page for a return (issue 3): the licence, the lists and the page's rules.</summary>
+    /// <summary>Opening the deduction page for a return: the licence, the lists and the page's rules.</summary>
     public class OpenPageTests
     {
         public static readonly string[] Features = { "Form12BA", "Form16", "Form16A", "Vendors", "IsReportingBranch", "Print" };

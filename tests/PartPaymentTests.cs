@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>Part payments of a deduction (issue 7): deduction 2 of the demo (26Q Q1, 194C, tax 10000, no challan).</summary>
+    /// <summary>Part payments of a deduction: deduction 2 of the demo (26Q Q1, 194C, tax 10000, no challan).</summary>
     public class PartPaymentTests
     {
         public PartPaymentTests()

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>The reports of a reporting branch (issue 9): deduction report preview, daily payment report, CBS posting file.</summary>
+    /// <summary>The reports of a reporting branch: deduction report preview, daily payment report, CBS posting file.</summary>
     public class ReportTests
     {
         private static readonly string FlatFiles = Path.Combine(Site.Root, "web", "UserFiles", "2019-20", "1", "FlatFile");
@@ -114,8 +114,8 @@ namespace Deduction.Tests
             string html = page.Submit("btnPreview").Text;
             Match open = Regex.Match(html, "window.open\\('../ReportViewer/ReportViewer.aspx\\?rpt=([^&]*)&formID=([^&]*)&fromDate=([^&]*)&toDate=([^']*)','Reports'\\)");
             Assert.True(open.Success, html);
-            var decrypt = new Jalsano.TDS.Web.BasePage();
-            Assert.Equal(new[] { "DeductionDetails", "2", "01/04/2019", "30/06/2019" }, open.Groups.Cast<Group>().Skip(1).Select(g => decrypt.Decrypt_Query_String_Master(g.Value)));
+            var basePage = new Jalsano.TDS.Web.BasePage();
+            Assert.Equal(new[] { "DeductionDetails", "2", "01/04/2019", "30/06/2019" }, open.Groups.Cast<Group>().Skip(1).Select(g => basePage.Decrypt_Query_String_Master(g.Value)));
 
             Assert.DoesNotContain("txtFromDate", page.Submit("btnBackTo").Text);
             Assert.Contains("$btnSave\"", page.Last.Text);

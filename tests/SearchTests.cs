@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Deduction.Tests
 {
-    /// <summary>Searching the deduction list and paging through it (issue 6), on 26Q quarter 2 of the demo data.</summary>
+    /// <summary>Searching the deduction list and paging through it, on 26Q quarter 2 of the demo data.</summary>
     public class SearchTests
     {
         private readonly Browser page;

@@ -171,8 +171,8 @@ namespace Deduction.Tests
                 if (proxy == null)
                 {
                     string web = Path.Combine(Root, "web");
-                    string assembly = typeof(SiteProxy).Assembly.Location;
-                    File.Copy(assembly, Path.Combine(web, "bin", Path.GetFileName(assembly)), true);
+                    string assemblyPath = typeof(SiteProxy).Assembly.Location;
+                    File.Copy(assemblyPath, Path.Combine(web, "bin", Path.GetFileName(assemblyPath)), true);
                     proxy = (SiteProxy)ApplicationHost.CreateApplicationHost(typeof(SiteProxy), "/", web);
                 }
                 return proxy;
@@ -197,11 +197,11 @@ namespace Deduction.Tests
         public static object Sql(string sql)
         {
             var config = XDocument.Load(Path.Combine(Root, "web", "web.config"));
-            string connection = config.Descendants("connectionStrings").Elements("add").First().Attribute("connectionString").Value;
-            using (var db = new Npgsql.NpgsqlConnection(connection))
-            using (var command = new Npgsql.NpgsqlCommand(sql, db))
+            string connectionString = config.Descendants("connectionStrings").Elements("add").First().Attribute("connectionString").Value;
+            using (var connection = new Npgsql.NpgsqlConnection(connectionString))
+            using (var command = new Npgsql.NpgsqlCommand(sql, connection))
             {
-                db.Open();
+                connection.Open();
                 return command.ExecuteScalar();
             }
         }

@@ -89,7 +89,7 @@ namespace AjaxControlToolkit
     el.style.top = (r.bottom + (fixed ? 0 : window.pageYOffset)) + 'px';
   }
   function collapsible(o) {
-    var panel = $(o.target), img = $(o.image), c1 = $(o.collapse), c2 = $(o.expand);
+    var panel = $(o.target), img = $(o.image), collapser = $(o.collapse), expander = $(o.expand);
     if (!panel) return;
     function set(collapsed) {
       panel.style.display = collapsed ? 'none' : '';
@@ -100,8 +100,8 @@ namespace AjaxControlToolkit
       if (el) on(el, 'click', function (e) { if (/^(A|INPUT|BUTTON)$/.test(el.tagName)) e.preventDefault(); fn(); });
     }
     set(o.collapsed);
-    if (c1 && c1 === c2) click(c1, function () { set(panel.style.display !== 'none'); });
-    else { click(c1, function () { set(true); }); click(c2, function () { set(false); }); }
+    if (collapser && collapser === expander) click(collapser, function () { set(panel.style.display !== 'none'); });
+    else { click(collapser, function () { set(true); }); click(expander, function () { set(false); }); }
   }
   function item(x) {
     var t = String(x), v = t;
