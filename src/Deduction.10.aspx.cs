@@ -79,7 +79,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         int endRowNumber = (startRowNumber + gridPageSize - 1) > totalRowCount ? totalRowCount : (startRowNumber + gridPageSize - 1);
         // This is a ceiling division: 25 rows at size 10 give 2 full pages plus 1 for the
         // remainder, so 3 pages. A gridPageSize of 0 would throw DivideByZeroException here.
-        int totalRowCountAfterPaging = ((totalRowCount - (totalRowCount % gridPageSize)) / gridPageSize) + ((totalRowCount % gridPageSize) > 0 ? 1 : 0);
+        int noOfPages = ((totalRowCount - (totalRowCount % gridPageSize)) / gridPageSize) + ((totalRowCount % gridPageSize) > 0 ? 1 : 0);
 
         // With no rows, all paging controls are disabled and the method returns before the button
         // logic, which would otherwise compare against zero pages.
@@ -88,7 +88,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             ddlBranchInputGoTo.Enabled = true;
             ddlBranchInputGoTo.SelectedValue = gridPageSize.ToString();
             txtBranchInputGoTo.Enabled = true;
-            lblBranchInputStatus.Text = string.Format("Showing {0}-{1} of {2} [Page {3} of {4}]", startRowNumber, endRowNumber, totalRowCount, currentPageIndex, totalRowCountAfterPaging);
+            lblBranchInputStatus.Text = string.Format("Showing {0}-{1} of {2} [Page {3} of {4}]", startRowNumber, endRowNumber, totalRowCount, currentPageIndex, noOfPages);
         }
         else
         {
@@ -110,7 +110,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             btnBranchInputFirst.Enabled = false;
             btnBranchInputPrevious.Enabled = false;
 
-            if (currentPageIndex == totalRowCountAfterPaging)
+            if (currentPageIndex == noOfPages)
             {
                 btnBranchInputNext.Enabled = false;
                 btnBranchInputLast.Enabled = false;
@@ -125,7 +125,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         {
             btnBranchInputFirst.Enabled = true;
             btnBranchInputPrevious.Enabled = true;
-            if (currentPageIndex == totalRowCountAfterPaging)
+            if (currentPageIndex == noOfPages)
             {
                 btnBranchInputNext.Enabled = false;
                 btnBranchInputLast.Enabled = false;
@@ -502,7 +502,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         }        
     }
 
-    private string RemoveSpecialCharater(string name)
+    private string EscapeSingleQuotes(string name)
     {
         string modifiedName = name.Trim();
 
@@ -540,11 +540,11 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         // Fields are joined with '^' in a fixed order, so the queue consumer must split them in
         // that same order. A '^' inside recordDetails or the connection string would shift every
         // field after it.
-        string message = branchID.ToString() + "^" + formType.ToString() + "^" + quarter.ToString() + "^" + partPaymentID.ToString() + "^" + connString.ToString() + SessionHelper.Current.FinYear + "^" + saveRecordsToAuditTrail.ToString() + "^" + viewStateSerialno.ToString() + "^" + userID.ToString() + "^" + recordDetails;
+        string message = branchID.ToString() + "^" + formType.ToString() + "^" + quarter.ToString() + "^" + partPaymentID.ToString() + "^" + connString + SessionHelper.Current.FinYear + "^" + saveRecordsToAuditTrail.ToString() + "^" + viewStateSerialno.ToString() + "^" + userID.ToString() + "^" + recordDetails;
         string queuepath = System.Configuration.ConfigurationManager.AppSettings["MSMQDedDelete"];
 
         myMessage = new Message(message);
-        Dictionary<string, int> lst = new Dictionary<string, int>();
+        Dictionary<string, int> queueMessageCounts = new Dictionary<string, int>();
         try
         {
             #region New
@@ -564,13 +564,13 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
                 // Queue paths are normalised to ".\" plus the part after the first backslash, so
                 // they can be opened directly. Two listed paths that reduce to the same key would
                 // make Add throw, and the catch below turns that into an alert.
-                lst.Add(".\\" + i.Path.Substring(i.Path.IndexOf("\\") + 1), mesageQueue.GetAllMessages().Length);
+                queueMessageCounts.Add(".\\" + i.Path.Substring(i.Path.IndexOf("\\") + 1), mesageQueue.GetAllMessages().Length);
             }
             // Picks every queue whose pending count equals the minimum. The next line takes the
             // first of them, so a tie goes to whichever queue was listed first.
-            var queue1 = lst.Where(item => item.Value == lst.Min(item1 => item1.Value));
+            var leastBusyQueues = queueMessageCounts.Where(item => item.Value == queueMessageCounts.Min(item1 => item1.Value));
 
-            queuepath = queue1.Select(item1 => item1.Key).First();
+            queuepath = leastBusyQueues.Select(item1 => item1.Key).First();
             mesageQueue = new MessageQueue(queuepath);
             mesageQueue.Send(myMessage);
             #endregion
@@ -585,7 +585,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
 
     protected void btnCorrRequest_Click(object sender, EventArgs e)
     {
-        string var = string.Empty;
+        string queryString = string.Empty;
         SecureRandom rand = new SecureRandom();
 
         // One random key is shared by every parameter below, so the target page can decrypt them
@@ -599,28 +599,26 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             return;
         }
 
-        var = Encrypt_Query_String_Others("1", key, false);
-        var = var + "&formID=" + Encrypt_Query_String_Others(_formType.ToString(), key, false);
-        var = var + "&grievanceAddressal=" + Encrypt_Query_String_Others(ddlGrievanceAddress.SelectedValue, key, false);
-        var = var + "&custID=" + Encrypt_Query_String_Others(hdnCustReferenceNo.Value, key, false);
-        var = var + "&custName=" + Encrypt_Query_String_Others(txtName.Text, key, false);
+        queryString = Encrypt_Query_String_Others("1", key, false);
+        queryString = queryString + "&formID=" + Encrypt_Query_String_Others(_formType.ToString(), key, false);
+        queryString = queryString + "&grievanceAddressal=" + Encrypt_Query_String_Others(ddlGrievanceAddress.SelectedValue, key, false);
+        queryString = queryString + "&custID=" + Encrypt_Query_String_Others(hdnCustReferenceNo.Value, key, false);
+        queryString = queryString + "&custName=" + Encrypt_Query_String_Others(txtName.Text, key, false);
        
-       // This trimmed value is overwritten on the next lines. The PAN is actually the text after
-       // the last '-', or the whole text when there is no '-'.
-       string pan = txtName.Text.Trim();
-       int lastStr = txtName.Text.LastIndexOf("-");
-       pan = txtName.Text.Substring(lastStr + 1);
-       var = var + "&pan=" + Encrypt_Query_String_Others(pan, key, false);
-       var = var + "&dedSlno=" + Encrypt_Query_String_Others(txtSerialNo.Text, key, false);
+       // The PAN is actually the text after the last '-', or the whole text when there is no '-'.
+       int lastDashIndex = txtName.Text.LastIndexOf("-");
+       string pan = txtName.Text.Substring(lastDashIndex + 1);
+       queryString = queryString + "&pan=" + Encrypt_Query_String_Others(pan, key, false);
+       queryString = queryString + "&dedSlno=" + Encrypt_Query_String_Others(txtSerialNo.Text, key, false);
        
-       var = var + "&quarter=" + Encrypt_Query_String_Others(_quarter.ToString(), key, false);
+       queryString = queryString + "&quarter=" + Encrypt_Query_String_Others(_quarter.ToString(), key, false);
 
-        Response.Redirect("~/GrievanceAddressal/GrievanceAddressal.aspx?Gar=" + var);
+        Response.Redirect("~/GrievanceAddressal/GrievanceAddressal.aspx?Gar=" + queryString);
     }
 
     public void SetST27QBranchCode()
     {
-        string tempFilePath = Server.MapPath("~") + @"\27QBranchCodesSameBranch.txt";
+        string branchCodesFilePath = Server.MapPath("~") + @"\27QBranchCodesSameBranch.txt";
 
         string currentBranchcode = String.Empty;
         // The current branch code is left empty when the selected branch is not in the list.
@@ -629,12 +627,12 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
             currentBranchcode = branch[branch.FindIndex(item => item.ID == SessionHelper.Current.SelectedBranchID)].Code;
         }
 
-        if (File.Exists(tempFilePath))
+        if (File.Exists(branchCodesFilePath))
         {
             // The file holds comma-separated codes compared exactly, so spaces or line breaks
             // around a code stop it from matching. ST27QBranchCode is changed only on a match,
             // so otherwise it keeps the value this load read from the settings.
-            string[] branchCodes = File.ReadAllText(tempFilePath).Split(',').ToArray();
+            string[] branchCodes = File.ReadAllText(branchCodesFilePath).Split(',');
             if (branchCodes.Count() > 0)
             {
                 if (Array.Exists(branchCodes, element => element == currentBranchcode))

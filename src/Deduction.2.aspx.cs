@@ -109,7 +109,6 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
         txtSurchargeRate.Text = string.Empty;
         txtSurchargeAmount.Text = string.Empty;
-        txtSurchargeAmount.Text = string.Empty;
         txtEduCessRate.Text = string.Empty;
         txtEduCessAmount.Text = string.Empty;
         chkEdit.Checked = false;
@@ -282,18 +281,18 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
             //Validated credited date against
             // EmploymentFrom & EmploymentTo.
             DataTable dt = null;
-            bool flagvar = false;
+            bool isActive = false;
 
-            dt = new DeductionFacade().GetEmployeeDetails(intBranchID, Convert.ToInt32(hdnDeducteeID.Value), flagvar);
+            dt = new DeductionFacade().GetEmployeeDetails(intBranchID, Convert.ToInt32(hdnDeducteeID.Value), isActive);
             if (dt.Rows.Count > 0)
             {
-                string tmpdate1 = dt.Rows[0]["EMPLOYMENTFROM"].ToString();
-                tmpdate1 = tmpdate1.Substring(0, 10);
-                DateTime dtEmploymentFrom = Convert.ToDateTime(tmpdate1);
+                string employmentFromText = dt.Rows[0]["EMPLOYMENTFROM"].ToString();
+                employmentFromText = employmentFromText.Substring(0, 10);
+                DateTime dtEmploymentFrom = Convert.ToDateTime(employmentFromText);
 
-                string tmpdate2 = dt.Rows[0]["EMPLOYMENTTO"].ToString();
-                tmpdate2 = tmpdate2.Substring(0, 10);
-                DateTime dtEmploymentTo = Convert.ToDateTime(tmpdate2);
+                string employmentToText = dt.Rows[0]["EMPLOYMENTTO"].ToString();
+                employmentToText = employmentToText.Substring(0, 10);
+                DateTime dtEmploymentTo = Convert.ToDateTime(employmentToText);
 
                 if (Convert.ToDateTime(txtCreditedDate.Text) < dtEmploymentFrom || Convert.ToDateTime(txtCreditedDate.Text) > dtEmploymentTo)
                 {
@@ -306,13 +305,13 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
         double sectionRate = new DeductionFacade().GetTaxRate(Convert.ToInt16(ddlSection.SelectedValue));
 
-        string taxStatus = string.Empty;
+        string lockedMonths = string.Empty;
         IsQuarterLocked();
         if (hdnIsDRAROVIO.Value == "1" && !SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin)
         {
-            taxStatus=IsMonthLocked();
+            lockedMonths=IsMonthLocked();
         }
-        if (!taxStatus.Contains(Convert.ToDateTime(txtCreditedDate.Text).ToString("MMM/dd/yyyy").Substring(0, 3)))
+        if (!lockedMonths.Contains(Convert.ToDateTime(txtCreditedDate.Text).ToString("MMM/dd/yyyy").Substring(0, 3)))
         {
             if (hdnIsQuarterLocked.Value != "1")
             {
@@ -438,16 +437,16 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     if (txtCertNo.Text.Trim().Length > 0 && ddlNonDeductionReason.SelectedValue == "2" && _formType == FormType.Form26)
                     {
 
-                        int tpValue = new DeductionFacade().CheckFor15Gor15HUnique(intBranchID, txtCertNo.Text, txtName.Text.Substring(txtName.Text.Length - 10, 10), txtSerialNo.Text.Trim() != string.Empty ? Jalsano.Framework.Common.ConvertToInt(txtSerialNo.Text.Trim()) : 0, Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) == 2015 && (int)_quarter > (int)Jalsano.Framework.Quarter.Quarter2 ? 3 : Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) > 2015 ? 1 : 0);
+                        int uinCheck = new DeductionFacade().CheckFor15Gor15HUnique(intBranchID, txtCertNo.Text, txtName.Text.Substring(txtName.Text.Length - 10, 10), txtSerialNo.Text.Trim() != string.Empty ? Jalsano.Framework.Common.ConvertToInt(txtSerialNo.Text.Trim()) : 0, Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) == 2015 && (int)_quarter > (int)Jalsano.Framework.Quarter.Quarter2 ? 3 : Jalsano.Framework.Common.ConvertToInt(SessionHelper.Current.FinYear) > 2015 ? 1 : 0);
 
-                        if (tpValue < 0)
+                        if (uinCheck < 0)
                         {
-                            if (tpValue == -1)
+                            if (uinCheck == -1)
                             {
                                 ShowAlertMessage("UIN already exists for this Deductee/Vendor.\\nUse \"Get UIN\" for fetching the number.");
                                 return;
                             }
-                            if (tpValue == -2)
+                            if (uinCheck == -2)
                             {
 
                                 ShowAlertMessage("Given 15G/15H UIN is already assigned for different Deductee Master.");
@@ -471,8 +470,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                     bool _Isadmin = SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin;
                     if (_Isadmin == false && hdnDeductionID.Value == "-1")
                     {
-                        string[] array = txtCreditedDate.Text.ToString().Split('/');
-                        int _returnvalue = new DeductionFacade().GetChallanDeductionsMadeforMonth(Convert.ToInt32(array[1].ToString()));
+                        string[] dateParts = txtCreditedDate.Text.Split('/');
+                        int _returnvalue = new DeductionFacade().GetChallanDeductionsMadeforMonth(Convert.ToInt32(dateParts[1]));
                         if (_returnvalue > 0)
                         {
                             ShowAlertMessage("Challan payment has been done for the month payment is being entered.\\nNew details cannot be entered.\\nContact your Tax Cell in this regard.");
@@ -559,7 +558,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 ShowAlertMessage("Quarter is locked. Cannot save deduction.");
             }
         }
-        else if (taxStatus.Contains(Convert.ToDateTime(txtCreditedDate.Text).ToString("MMM/dd/yyyy").Substring(0, 3)))
+        else if (lockedMonths.Contains(Convert.ToDateTime(txtCreditedDate.Text).ToString("MMM/dd/yyyy").Substring(0, 3)))
         {
             ShowAlertMessage("Month is locked.\\nCannot save deduction.\\n\\nContact administrator to modify records.");
         }

@@ -20,8 +20,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     {
         if (e.Item.ItemType == ListItemType.Header)
         {
-            Label hf = (Label)e.Item.FindControl("lblNonDeductionReason");
-            hf.Text = (hdnFinYear.Value != "2009") ? "Remarks for Deduction" : "Non Deduction Reason";
+            Label lblRemarks = (Label)e.Item.FindControl("lblNonDeductionReason");
+            lblRemarks.Text = (hdnFinYear.Value != "2009") ? "Remarks for Deduction" : "Non Deduction Reason";
             HtmlTableCell td = (HtmlTableCell)e.Item.FindControl("headerITRate");
             td.Visible = _formType != FormType.Form24 ? true:false;
             HtmlTableCell td1 = (HtmlTableCell)e.Item.FindControl("headerTaxRate"); 
@@ -141,8 +141,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             th_col2.Visible = !isSA;
             if (lbl.Text != deductionChallanLinkType.ManualEntry.ToString())
             {
-                LinkButton imgbtn = (LinkButton)e.Item.FindControl("lnkPrint");
-                imgbtn.Attributes.Remove("onclick");
+                LinkButton printLink = (LinkButton)e.Item.FindControl("lnkPrint");
+                printLink.Attributes.Remove("onclick");
             }
 			LinkButton lnkPrint = (LinkButton)e.Item.FindControl("lnkPrint");
             lnkPrint.Enabled = lbl.Text == deductionChallanLinkType.ManualEntry.ToString();
@@ -243,7 +243,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
                 ChallanDeductionLink ChallanDedLink = new ChallanDeductionLink();
                 ChallanDedLink.BranchID = Convert.ToInt32(SessionHelper.Current.SelectedBranchID);
-                ChallanDedLink.Challan = new ChallanFacade().GetChallanDetail(Common.ConvertToInt(hdnChallanID.Value)); ;
+                ChallanDedLink.Challan = new ChallanFacade().GetChallanDetail(Common.ConvertToInt(hdnChallanID.Value));
                 ChallanDedLink.DeductionLinks = AllLinkedDeds;
 
                 cdlfacade.Link(ChallanDedLink, PartPaymentID);
@@ -334,7 +334,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         if (e.CommandArgument.ToString() == string.Empty || Common.ConvertToInt(e.CommandArgument.ToString()) <= 0)
             return;
 
-        hdnDeductionID.Value = Convert.ToString(e.CommandArgument.ToString());
+        hdnDeductionID.Value = e.CommandArgument.ToString();
 
         if (e.CommandName == deductionOperation.Edit.ToString())
         {
@@ -374,10 +374,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         }
         else if (e.CommandName == deductionOperation.Delete.ToString())
         {
-            bool Locked = false;
+            bool isUnlocked = false;
             DeductionFacade df = new DeductionFacade();
-            Locked = !new ChallanFacade().LockUnlock(Convert.ToInt32(SessionHelper.Current.SelectedBranchID), (int)_formType, (int)_quarter);
-            if (Locked)
+            isUnlocked = !new ChallanFacade().LockUnlock(Convert.ToInt32(SessionHelper.Current.SelectedBranchID), (int)_formType, (int)_quarter);
+            if (isUnlocked)
             {
                 if (df.DeleteDeductionDetail(Common.ConvertToInt(hdnDeductionID.Value), true))
                 {
@@ -454,20 +454,20 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
     protected void btnPreview_Click(object sender, EventArgs e)
     {
-        string cla = "";
+        string reportArgs = "";
 
         if (this.Page != null)
         {
             SecureRandom rnd = new SecureRandom();
             string randomkey = rnd.GetRandomKey();
 
-            cla =
+            reportArgs =
                     "formID=" + BasePage.Encrypt_Query_String_Others(((int)_formType).ToString(), randomkey, false) +
                    "&fromDate=" + BasePage.Encrypt_Query_String_Others(txtFromDate.Text.Trim(), randomkey, false) +
                     "&toDate=" + BasePage.Encrypt_Query_String_Others(txtToDate.Text.Trim(), randomkey, false);
 
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "OpenReport",
-                        "window.open('../ReportViewer/ReportViewer.aspx?rpt=" + BasePage.Encrypt_Query_String_Others("DeductionDetails", randomkey, false) + "&" + cla + "','Reports');", true);
+                        "window.open('../ReportViewer/ReportViewer.aspx?rpt=" + BasePage.Encrypt_Query_String_Others("DeductionDetails", randomkey, false) + "&" + reportArgs + "','Reports');", true);
         }
     }
 

@@ -47,7 +47,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         sFolderName = GetValidFileName(sFolderName);
         string newpath = sFolderName;
         Int16 reportType = Convert.ToInt16(hdnReportType.Value);
-        string xlsFilePath;
+        string zipFilePath;
         string fileName;
         if (reportType == 2)
         {
@@ -55,7 +55,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
             CreateFolder(targetFolderPath);
             FileInfo fiZipFile = new FileInfo(SessionHelper.Current.BranchName + "_" + (new CompanyFacade()).GetCompanyBranch(SessionHelper.Current.SelectedBranchID).Code + "_" + Jalsano.Framework.Common.ConvertToDateTime(txtDate.Text.Trim()).ToString("ddMMyyyy") + ".zip");
             fileName = fiZipFile.Name;
-            xlsFilePath = targetFolderPath + GetValidFileName(fileName);
+            zipFilePath = targetFolderPath + GetValidFileName(fileName);
             newpath = targetFolderPath + newpath;
             // The summary writer below opens in append mode, so an old summary for the same branch
             // and date is deleted first; otherwise the header and rows would be written twice.
@@ -115,10 +115,10 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 fileName = fiZipFile.Name;
                 // The zip path is rebuilt the same way as above, and any existing zip is deleted
                 // so the archive holds only this run's files.
-                xlsFilePath = targetFolderPath + GetValidFileName(fileName);
-                if (System.IO.File.Exists(xlsFilePath))
+                zipFilePath = targetFolderPath + GetValidFileName(fileName);
+                if (System.IO.File.Exists(zipFilePath))
                 {
-                    System.IO.File.Delete(xlsFilePath);
+                    System.IO.File.Delete(zipFilePath);
                 }
                 List<bool> hasData = new List<bool>();
                 foreach (DataTable item in dsBranchData.Tables)
@@ -136,8 +136,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         }
                         foreach (string fileN in lstFileNames)
                         {
-                            FileInfo fInfo_ = new FileInfo(fileN);
-                            zipFiles.Add(fInfo_.Name);
+                            FileInfo generatedFile = new FileInfo(fileN);
+                            zipFiles.Add(generatedFile.Name);
                         }
                         // Summary rows are appended only when the generator returned text, and
                         // hasData records whether any table produced text. That decides whether
@@ -165,11 +165,11 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 // generated. A fresh random key encrypts the path placed in the query string.
                 if (zipFiles.Count > 0)
                 {
-                    CreateZipFile(new FileInfo(xlsFilePath).Name, targetFolderPath, zipFiles);
+                    CreateZipFile(new FileInfo(zipFilePath).Name, targetFolderPath, zipFiles);
                 BasePage.ShowAlertMessage("CBS Transaction file generated successfully.\\nClick on DownLoad CBS file to download file");
                     SecureRandom random = new SecureRandom();
-                    string key_ = random.GetRandomKey();
-                    hlinkDownloadFile.NavigateUrl = "..\\Download\\Download.aspx?URL=" + BasePage.Encrypt_Query_String_Others(xlsFilePath, key_, false);
+                    string randomKey = random.GetRandomKey();
+                    hlinkDownloadFile.NavigateUrl = "..\\Download\\Download.aspx?URL=" + BasePage.Encrypt_Query_String_Others(zipFilePath, randomKey, false);
                     hlinkDownloadFile.Visible = true;
                 }
                 else
@@ -180,8 +180,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                 if (hasData.Any(item => item == true))
                 {
                     SecureRandom random = new SecureRandom();
-                    string key_ = random.GetRandomKey();
-                    hlinkDownloadSkippedFile.NavigateUrl = "..\\Download\\Download.aspx?URL=" + BasePage.Encrypt_Query_String_Others(newpath + "_NoCheckDigit.txt", key_, false);
+                    string randomKey = random.GetRandomKey();
+                    hlinkDownloadSkippedFile.NavigateUrl = "..\\Download\\Download.aspx?URL=" + BasePage.Encrypt_Query_String_Others(newpath + "_NoCheckDigit.txt", randomKey, false);
                     hlinkDownloadSkippedFile.Visible = true;
                 }
                 else

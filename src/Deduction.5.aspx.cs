@@ -14,7 +14,6 @@ using Jalsano.TDS.BusinessLayer.Facade;
 using System.Security.AccessControl;
 using System.Transactions;
 using Jalsano.WebLicense;
-using Jalsano.TDS.BusinessObjects;
 
 public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRequiresSessionState, ICallbackEventHandler
 {
@@ -36,7 +35,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         int counter = 0;
         int zipFilesCounter = 0;
         int incNo = 0;
-        string amountBarcode = string.Empty;
+        string accountCode = string.Empty;
         string description = string.Empty;
         string name = string.Empty;
         string zoBranchcode = string.Empty;
@@ -52,8 +51,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
         // Base file name: branch, code, date as ddMMyyyy, and "_ZORO" for ZORO files. Chunk
         // numbers "_1", "_2", ... are added when each file is written.
-        string code1 = SessionHelper.Current.BranchName + "_" + code + "_" + Common.ConvertToDateTime(txtDate.Text.Trim()).ToString("ddMMyyyy") + (isZOROCreation ? "_ZORO" : string.Empty);
-        code1 = GetValidFileName(code1);
+        string baseFilePath = SessionHelper.Current.BranchName + "_" + code + "_" + Common.ConvertToDateTime(txtDate.Text.Trim()).ToString("ddMMyyyy") + (isZOROCreation ? "_ZORO" : string.Empty);
+        baseFilePath = GetValidFileName(baseFilePath);
         zipFiles = new List<string>();
 
         string month = Common.ConvertToDateTime(txtDate.Text.Trim()).Month.ToString();
@@ -65,7 +64,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
         _folderPath = _folderPath + "\\FlatFile\\";
         CreateFolder(_folderPath);
-        code1 = _folderPath + code1;
+        baseFilePath = _folderPath + baseFilePath;
 
         // ReadXml loads every column as a string, which is why the fields below are read as
         // string. The month is stored as a number from 1 to 12 with no year, so the same month of
@@ -98,13 +97,12 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         }).ToList();
 
 
-        var index1 = Common.ConvertToInt(
-        increments.FindIndex(
+        int branchMonthIndex = increments.FindIndex(
             item => item.BranchID == SessionHelper.Current.SelectedBranchID.ToString() &&
                     item.MonthID == month
-            ));
+            );
         // The first run for a branch in a month starts its running number at zero.
-        if (index1 == -1)
+        if (branchMonthIndex == -1)
         {
             incNo = 0;
             DataRow row = dataTable.NewRow();
@@ -115,7 +113,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         }
         else
         {
-            incNo = Convert.ToInt32(increments[index1].NextNo);
+            incNo = Convert.ToInt32(increments[branchMonthIndex].NextNo);
         }
 
         DataSet checkSet = new DataSet();
@@ -134,20 +132,19 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         string qDelimiter = @"^";
         string checkDigitText = string.Empty;
         long amountSum = 0;
-        long errorEntries = 0;
         List<int> postedIDs = new List<int>();
 
         foreach (DataRow line in reportTable.AsEnumerable())
         {
-            bool isMerge = true;
+            bool isPostable = true;
 
             zoBranchcode = line.Field<string>("PARENTBRANCHCODE");
             branchCode = line.Field<string>("BRANCHCODE");
 
             decimal st = line.Field<decimal>("SERVICETAX");
-            decimal sc = line.Field<decimal>("EXCLUDESERVICETAX");
+            decimal excludeServiceTax = line.Field<decimal>("EXCLUDESERVICETAX");
             decimal total = line.Field<decimal>("TOTALDEDUCTED");
-            decimal totalTo = line.Field<decimal>("NETAMOUNTPAYABLE");
+            decimal netAmountPayable = line.Field<decimal>("NETAMOUNTPAYABLE");
 
             // A lookup key is a stored R_Text value without its last character, which is the check
             // digit. It is matched against a GL code followed by a branch code. The first three
@@ -163,32 +160,31 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             // either posted whole or listed as skipped, never split.
             if (index == -1 || index2 == -1 || index3 == -1 || index4 == -1)
             {
-                isMerge = false;
-                errorEntries++;
+                isPostable = false;
             }
             else
             {
                 postedIDs.Add(line.Field<int>("DEDUCTIONID"));
                 #region Q1
 
-                var checkDigit = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == line.Field<string>("BGLCODE") + zoBranchcode);
+                var checkDigitIndex = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == line.Field<string>("BGLCODE") + zoBranchcode);
 
-                checkDigitText = checkDigits[checkDigit].CheckDigit;
+                checkDigitText = checkDigits[checkDigitIndex].CheckDigit;
 
                 // A leg is written only when its amount is above zero. A row with all four amounts
                 // at zero or below writes nothing, yet it still counts as not skipped.
-                if (sc > 0)
+                if (excludeServiceTax > 0)
                 {
-                    if (isMerge)
+                    if (isPostable)
                     {
                         counter++;
                         builder.Append("54");
-                        amountBarcode = checkDigitText;
-                        builder.Append(GetPadString(17, '0', amountBarcode, true));
+                        accountCode = checkDigitText;
+                        builder.Append(GetPadString(17, '0', accountCode, true));
                         // The amount is written in hundredths without a decimal point, and "0"
                         // rounds any fraction. For example, 1234.5 becomes "123450", left-padded
                         // with zeros to 16 characters.
-                        builder.Append(GetPadString(16, '0', (sc * 100).ToString("0"), true));
+                        builder.Append(GetPadString(16, '0', (excludeServiceTax * 100).ToString("0"), true));
                         
                         // Description is cut to 15 characters and name to 23. With the hyphen that
                         // makes at most 39 characters, which fits the 39-wide padded field.
@@ -219,8 +215,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                         // account code read as a number, plus the amount in hundredths. For type
                         // 54 (5+4=9), code "1234" and amount 1234.50, that gives 9 + 1234 + 123450
                         // = 124693. Anything past 16 digits is cut from the right, not rounded.
-                        long individualSum = GetIndividualSum(54) + Convert.ToInt64(amountBarcode);
-                        long sum = individualSum + Convert.ToInt64((sc * 100).ToString("0"));
+                        long individualSum = GetIndividualSum(54) + Convert.ToInt64(accountCode);
+                        long sum = individualSum + Convert.ToInt64((excludeServiceTax * 100).ToString("0"));
                         string sumString = sum.ToString();
                         if (sumString.Length > 16)
                         {
@@ -235,17 +231,17 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 #endregion
                 #region Q2
 
-                checkDigit = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == "99632" + zoBranchcode);
+                checkDigitIndex = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == "99632" + zoBranchcode);
 
-                checkDigitText = checkDigits[checkDigit].CheckDigit;
+                checkDigitText = checkDigits[checkDigitIndex].CheckDigit;
                 if (st > 0)
                 {
-                    if (isMerge)
+                    if (isPostable)
                     {
                         counter++;
                         builder.Append("54");
-                        amountBarcode = checkDigitText;
-                        builder.Append(GetPadString(17, '0', amountBarcode, true));
+                        accountCode = checkDigitText;
+                        builder.Append(GetPadString(17, '0', accountCode, true));
                         builder.Append(GetPadString(16, '0', (st * 100).ToString("0"), true));
                         
                         if (line.Field<string>("DESCRIPTION").Length > 15)
@@ -271,7 +267,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                         builder.Append(GetRepeatedString(112, ' '));
                         builder.Append("L");
                         builder.Append(GetRepeatedString(13, '0'));
-                        long individualSum = GetIndividualSum(54) + Convert.ToInt64(amountBarcode);
+                        long individualSum = GetIndividualSum(54) + Convert.ToInt64(accountCode);
                         long sum = individualSum + Convert.ToInt64((st * 100).ToString("0"));
                         string sumString = sum.ToString();
                         if (sumString.Length > 16)
@@ -286,18 +282,17 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 #endregion
                 #region Q3
 
-                checkDigit = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == "98949" + zoBranchcode);
+                checkDigitIndex = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == "98949" + zoBranchcode);
 
-                checkDigitText = checkDigits[checkDigit].CheckDigit;
+                checkDigitText = checkDigits[checkDigitIndex].CheckDigit;
                 if (total > 0)
                 {
-                    if (isMerge)
+                    if (isPostable)
                     {
                         counter++;
-                        int t = 04;
-                        builder.Append(t.ToString().PadLeft(2, '0'));
-                        amountBarcode = checkDigitText;
-                        builder.Append(GetPadString(17, '0', amountBarcode, true));
+                        builder.Append("04");
+                        accountCode = checkDigitText;
+                        builder.Append(GetPadString(17, '0', accountCode, true));
                         builder.Append(GetPadString(16, '0', (total * 100).ToString("0"), true));
                         
                         if (line.Field<string>("DESCRIPTION").Length > 15)
@@ -323,7 +318,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                         builder.Append(GetRepeatedString(112, ' '));
                         builder.Append("L");
                         builder.Append(GetRepeatedString(13, '0'));
-                        long individualSum = GetIndividualSum(04) + Convert.ToInt64(amountBarcode);
+                        long individualSum = GetIndividualSum(04) + Convert.ToInt64(accountCode);
                         long sum = individualSum + Convert.ToInt64((total * 100).ToString("0"));
                         string sumString = sum.ToString();
                         if (sumString.Length > 16)
@@ -338,19 +333,18 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 #endregion
                 #region Q4
 
-                checkDigit = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == (isZOROCreation ? "98742" : "86903") + branchCode);
+                checkDigitIndex = checkDigits.FindIndex(item => item.CheckDigit.Substring(0, item.CheckDigit.Length - 1) == (isZOROCreation ? "98742" : "86903") + branchCode);
 
-                checkDigitText = checkDigits[checkDigit].CheckDigit;
-                if (totalTo > 0)
+                checkDigitText = checkDigits[checkDigitIndex].CheckDigit;
+                if (netAmountPayable > 0)
                 {
-                    if (isMerge)
+                    if (isPostable)
                     {
                         counter++;
-                        int t = 04;
-                        builder.Append(t.ToString().PadLeft(2, '0'));
-                        amountBarcode = checkDigitText;
-                        builder.Append(GetPadString(17, '0', amountBarcode, true));
-                        builder.Append(GetPadString(16, '0', (totalTo * 100).ToString("0"), true));
+                        builder.Append("04");
+                        accountCode = checkDigitText;
+                        builder.Append(GetPadString(17, '0', accountCode, true));
+                        builder.Append(GetPadString(16, '0', (netAmountPayable * 100).ToString("0"), true));
                         
                         if (line.Field<string>("DESCRIPTION").Length > 15)
                         {
@@ -387,8 +381,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                         builder.Append(GetRepeatedString(112, ' '));
                         builder.Append("L");
                         builder.Append(GetRepeatedString(13, '0'));
-                        long individualSum = GetIndividualSum(04) + Convert.ToInt64(amountBarcode);
-                        long sum = individualSum + Convert.ToInt64((totalTo * 100).ToString("0"));
+                        long individualSum = GetIndividualSum(04) + Convert.ToInt64(accountCode);
+                        long sum = individualSum + Convert.ToInt64((netAmountPayable * 100).ToString("0"));
                         string sumString = sum.ToString();
                         if (sumString.Length > 16)
                         {
@@ -422,9 +416,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     builder.Append("H");
                     counter = 0;
                     amountSum = 0;
-                    File.WriteAllText(code1 + "_" + zipFilesCounter + ".txt", builder.ToString());
+                    File.WriteAllText(baseFilePath + "_" + zipFilesCounter + ".txt", builder.ToString());
                     builder = new StringBuilder();
-                    zipFiles.Add(new FileInfo(code1 + "_" + zipFilesCounter + ".txt").Name);
+                    zipFiles.Add(new FileInfo(baseFilePath + "_" + zipFilesCounter + ".txt").Name);
                     
                 }
             }
@@ -433,7 +427,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
             // Skipped rows are listed one per line, in fixed widths separated by "^". A blank line
             // comes before each entry.
-            if (isMerge == false)
+            if (isPostable == false)
             {
                 skippedBuilder.AppendLine();
 
@@ -464,11 +458,11 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 skippedBuilder.Append(GetPadString(72, ' ',
                     ((line.Field<string>("BANKNAME") + "/" + line.Field<string>("BRANCHNAME")) == @"/" ? string.Empty : (line.Field<string>("BANKNAME") + "/" + line.Field<string>("BRANCHNAME"))), false));
                 skippedBuilder.Append(qDelimiter);
-                skippedBuilder.Append(GetPadString(16, ' ', sc.ToString("0.00"), false));
+                skippedBuilder.Append(GetPadString(16, ' ', excludeServiceTax.ToString("0.00"), false));
                 skippedBuilder.Append(qDelimiter);
                 skippedBuilder.Append(GetPadString(16, ' ', st.ToString("0.00"), false));
                 skippedBuilder.Append(qDelimiter);
-                skippedBuilder.Append(GetPadString(16, ' ', totalTo.ToString("0.00"), false));
+                skippedBuilder.Append(GetPadString(16, ' ', netAmountPayable.ToString("0.00"), false));
                 skippedBuilder.Append(qDelimiter);
                 skippedBuilder.Append(GetPadString(15, ' ', line.Field<string>("STREGNO"), false));
             }
@@ -496,9 +490,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             builder.Append("H");
             counter = 0;
             amountSum = 0;
-            File.WriteAllText(code1 + "_" + zipFilesCounter + ".txt", builder.ToString());
+            File.WriteAllText(baseFilePath + "_" + zipFilesCounter + ".txt", builder.ToString());
             builder = new StringBuilder();
-            zipFiles.Add(new FileInfo(code1 + "_" + zipFilesCounter + ".txt").Name);
+            zipFiles.Add(new FileInfo(baseFilePath + "_" + zipFilesCounter + ".txt").Name);
         }
         // DataRow column lookup ignores case here, so "monthid" finds the MonthID column.
         foreach (DataRow row in dataTable.Rows)
@@ -560,7 +554,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             string reportFilePath = destinaionFolder + "\\" + fileName;
             FileStream fsOut = new FileStream(reportFilePath, FileMode.Create);
             ZipOutputStream zipStream = new ZipOutputStream(fsOut);
-            Stream s1 = null;
+            Stream sourceStream = null;
             try
             {
                 foreach (FileInfo fiFile in files)
@@ -568,14 +562,14 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     // Other .txt files already in the folder are left out of the archive.
                     if (generatedFiles.Exists(item => item == fiFile.Name))
                     {
-                        s1 = new FileStream(fiFile.FullName, FileMode.Open);
+                        sourceStream = new FileStream(fiFile.FullName, FileMode.Open);
                         ZipEntry newEntry = new ZipEntry(fiFile.Name);
 
                         newEntry.IsCrypted = false;
                         newEntry.CompressionMethod = CompressionMethod.Deflated;
                         zipStream.PutNextEntry(newEntry);
-                        CopyStream(s1, zipStream);
-                        s1.Close();
+                        CopyStream(sourceStream, zipStream);
+                        sourceStream.Close();
                         zipStream.CloseEntry();
                     }
                 }
@@ -583,9 +577,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             }
             finally
             {
-                if (s1 != null)
+                if (sourceStream != null)
                 {
-                    s1.Close();
+                    sourceStream.Close();
                 }
                 zipStream.Close();
             }
@@ -602,10 +596,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     private void CopyStream(Stream source, Stream destination)
     {
         byte[] buffer = new byte[4096];
-        int num;
-        while ((num = source.Read(buffer, 0, buffer.Length)) > 0)
+        int bytesRead;
+        while ((bytesRead = source.Read(buffer, 0, buffer.Length)) > 0)
         {
-            destination.Write(buffer, 0, num);
+            destination.Write(buffer, 0, bytesRead);
         }
     }
 
@@ -643,9 +637,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         return toWhich.PadLeft(count, toRepeat);
     }
 
-    private string GetRepeatedString(int count, char str)
+    private string GetRepeatedString(int count, char character)
     {
-        return new string(str, count);
+        return new string(character, count);
     }
     #endregion
 
@@ -653,7 +647,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     {
 
         // The super-admin term adds nothing, since IsBranchZORO alone already decides this part.
-        // Reports are shown only for ZORO branches on Form or Loader pages that have a Print
+        // Reports are shown only for ZORO branches on 26Q or 27Q pages that have a Print
         // licence.
         btnReport.Visible = (_formType == FormType.Form26 || _formType == FormType.Form27) && Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Print] && ((SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && IsBranchZORO) || IsBranchZORO);
         btnDailyReport.Visible = (_formType == FormType.Form26 || _formType == FormType.Form27) && Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Access.Print] && ((SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && IsBranchZORO) || IsBranchZORO);

@@ -63,9 +63,6 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
     private void WriteToExcel(string exportedFilepath, DataTable reportTable)
     {
-        var sw = new System.Diagnostics.Stopwatch();
-        sw.Start();
-
         System.IO.FileInfo file = new System.IO.FileInfo(exportedFilepath);
         if (file.IsReadOnly)
         {
@@ -138,9 +135,6 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         }
 
 
-        sw.Stop();
-        var elapsed_ms = sw.ElapsedMilliseconds;
-        var elapsed_s = sw.ElapsedMilliseconds / 1000;
         // The one-second pause gives Excel time to let go of the file before it is streamed back;
         // sending it while still locked can fail.
         System.Threading.Thread.Sleep(1000);
@@ -293,10 +287,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
 
         #region new_implementation
-        var deductionFacede = new TDSRateFacade();
-        var deduction = deductionFacede.GetDeductionDetailForReport(Convert.ToInt32(SessionHelper.Current.SelectedBranchID), (int)_formType, (int)_quarter, IDs, IsDeductionID);
+        var tdsRateFacade = new TDSRateFacade();
+        var deductions = tdsRateFacade.GetDeductionDetailForReport(Convert.ToInt32(SessionHelper.Current.SelectedBranchID), (int)_formType, (int)_quarter, IDs, IsDeductionID);
 
-        var someProducts = deduction
+        var reportRows = deductions
                               .Select(ded => new
                               {
                                   ParentBranch = ded.ParentBranchName,
@@ -323,13 +317,13 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                               }).ToList();
 
 
-        DataSet employeeSet = ListConvertor.ConvertToDataSet(someProducts.GetType().GetGenericArguments()[0], someProducts);
-        DataSet Set = new DataSet();
-        DataTable table = employeeSet.Tables[0].Copy();
+        DataSet reportSet = ListConvertor.ConvertToDataSet(reportRows.GetType().GetGenericArguments()[0], reportRows);
+        DataSet deductionSet = new DataSet();
+        DataTable table = reportSet.Tables[0].Copy();
         table.TableName = "Deduction";
-        Set.Tables.Add(table);
+        deductionSet.Tables.Add(table);
 
-        GenerateReport(Set, mappedServerPath, IDs);
+        GenerateReport(deductionSet, mappedServerPath, IDs);
         #endregion
     }
 
@@ -344,11 +338,6 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     private void GenerateReport(DataSet deductionSet,
   string path, string reportPaymentID)
     {
-        DirectoryInfo parentDir = System.IO.Directory.GetParent(path);
-
-
-        string parentDirPath = path;
-
         // The dataset name becomes the XML root element, so it has to match what the report
         // stylesheet expects.
         deductionSet.DataSetName = "DocumentElement";
@@ -358,22 +347,19 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         // is used whole.
         if (reportPaymentID.LastIndexOf(',') == -1)
         {
-            strOutPath = parentDirPath + "\\" + reportPaymentID;
+            strOutPath = path + "\\" + reportPaymentID;
         }
         else
         {
 
-            strOutPath = parentDirPath + "\\" + reportPaymentID.Substring(0, reportPaymentID.LastIndexOf(','));
+            strOutPath = path + "\\" + reportPaymentID.Substring(0, reportPaymentID.LastIndexOf(','));
         }
         deductionSet.WriteXml(strOutPath + ".xml");
-        string deducttionXML = Server.MapPath("~") + "\\Deduction\\Deduction.xsl";
-
-
 
         // The script is registered only when the current handler is a BasePage; otherwise the XML
         // is written but no viewer window is opened.
-        BasePage dummyInstance = System.Web.HttpContext.Current.Handler as BasePage;
-        if (dummyInstance != null)
+        BasePage currentPage = System.Web.HttpContext.Current.Handler as BasePage;
+        if (currentPage != null)
         {
             SecureRandom srandom = new SecureRandom();
             string randomString = srandom.GetRandomKey();
@@ -382,7 +368,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             // find the XML file written above. Both values are encrypted with one shared random
             // key, which the viewer needs in order to read them.
             string qstring = "ID=" + BasePage.Encrypt_Query_String_Others(reportPaymentID.LastIndexOf(',') == -1 ? reportPaymentID : reportPaymentID.Substring(0, reportPaymentID.LastIndexOf(',')), randomString, false);
-            ScriptManager.RegisterStartupScript(dummyInstance, dummyInstance.GetType(), "OpenReport", "window.open('../ReportViewer/ReportViewer.aspx?rpt=" + BasePage.Encrypt_Query_String_Others("DeductionReport", randomString, false) + "&" + qstring + "','Reports');", true);
+            ScriptManager.RegisterStartupScript(currentPage, currentPage.GetType(), "OpenReport", "window.open('../ReportViewer/ReportViewer.aspx?rpt=" + BasePage.Encrypt_Query_String_Others("DeductionReport", randomString, false) + "&" + qstring + "','Reports');", true);
         }
     }
 
@@ -455,9 +441,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         // gives "194C,194J".
         sections = sections.EndsWith(",") ? sections.Substring(0, sections.LastIndexOf(',')) : sections;
         int deductionSerialNo = hdnIsSearchActive.Value == "0" ? -1 : (txtSearchDedSerialNo.Text.Trim() == string.Empty ? -1 : Common.ConvertToInt(txtSearchDedSerialNo.Text.Trim()));
-        var deducteeName = hdnIsSearchActive.Value == "0" ? string.Empty : RemoveSpecialCharater(txtSearchName.Text.Trim());
+        var deducteeName = hdnIsSearchActive.Value == "0" ? string.Empty : EscapeSingleQuotes(txtSearchName.Text.Trim());
 
-        var pan = hdnIsSearchActive.Value == "0" ? -1 : Common.ConvertToInt(ddlSearchSection.SelectedValue);
         double amountPaidFrom = hdnIsSearchActive.Value == "0" ? 0 : Common.ConvertToDouble(txtSearchAmountFrom.Text);
         double amountPaidTo = hdnIsSearchActive.Value == "0" ? 0 : Common.ConvertToDouble(txtSearchAmountTo.Text);
         DateTime datePaidFrom = hdnIsSearchActive.Value == "0" ? Common.DefaultDate : Common.ConvertToDateTime(txtSearchPaidDateFrom.Text);

@@ -46,7 +46,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                                                         (int)_quarter,
                                                             isAccessDeductionByUser,
                                                             txtSearchDedSerialNo.Text.Trim() == "" ? -1 : Common.ConvertToInt(txtSearchDedSerialNo.Text.Trim()),
-                                                            RemoveSpecialCharater(txtSearchName.Text.Trim()),
+                                                            EscapeSingleQuotes(txtSearchName.Text.Trim()),
                                                             System.Convert.ToInt32(ddlSearchPAN.SelectedItem.Value),
                                                             sections,
                                                             Common.ConvertToDouble(txtSearchAmountFrom.Text),
@@ -149,18 +149,18 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                 // Each matching row has the form "<formType int>^<SectionName>^<SectionName>...",
                 // and the first field is compared as a string with the numeric form type, so 26Q
                 // rows start with the enum's integer value, not "26Q".
-                var rowPicker = from row in rows.AsEnumerable() where row.Split(new char[] { '^' })[0].ToString() == Convert.ToString((int)_formType) select row;
-                if (rowPicker.Count() > 0)
+                var matchingRows = from row in rows.AsEnumerable() where row.Split(new char[] { '^' })[0] == Convert.ToString((int)_formType) select row;
+                if (matchingRows.Count() > 0)
                 {
-                    string tmpValue = "";
+                    string lastMatchingRow = "";
                     // If several rows match the form type, only the last one is used and earlier
                     // rows are ignored.
-                    foreach (string value in rowPicker)
+                    foreach (string value in matchingRows)
                     {
-                        tmpValue = value;
+                        lastMatchingRow = value;
                     }
 
-                    string[] sectionNames = tmpValue.Split(new char[] { '^' });
+                    string[] sectionNames = lastMatchingRow.Split(new char[] { '^' });
 
                     sectionNames = sectionNames.Skip(1).ToArray();
                     // The names listed in the file are removed from a working copy. Subtracting
@@ -180,7 +180,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                     // Except relies on the default equality of TaxSections. Unless that type
                     // overrides Equals, this is reference equality, which works here only because
                     // the working copy holds the same instances as sections.
-                    sections = (from total in sections select total).Except(resultSections).ToList();
+                    sections = sections.Except(resultSections).ToList();
                 }
             }
         }
@@ -217,7 +217,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
 
         // Quarters 1 and 2 of financial years up to 2014 hide 4DA and 4BA for 26Q and 4BA for 27Q.
         // Quarters 3 and 4 of those years keep them.
-        if (Convert.ToInt32(_quarter) <= 2 && Convert.ToInt32(SessionHelper.Current.FinYear) <= 2014)
+        if (_quarter <= Quarter.Quarter2 && Convert.ToInt32(SessionHelper.Current.FinYear) <= 2014)
         {
             if (_formType == Jalsano.Framework.FormType.Form26) //26Q
             {
@@ -329,40 +329,40 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
         {
             return "";
         }
-        string returnEnum = string.Empty;
+        string reasonText = string.Empty;
         switch (_formType)
         {
             case FormType.Form24:
-                NonDeductionReasonForForm24 nonDedReason10 = ((NonDeductionReasonForForm24)nonDedReason);
-                returnEnum = EnumToHumanReadable.StringFor(nonDedReason10);
+                NonDeductionReasonForForm24 nonDedReasonForForm24 = ((NonDeductionReasonForForm24)nonDedReason);
+                reasonText = EnumToHumanReadable.StringFor(nonDedReasonForForm24);
                 break;
             case FormType.Form26:
                 // From 2017, value 2 on section 16 for 26Q shows a fixed call-centre label instead
                 // of the enum's readable name.
                 if (System.Convert.ToInt32(SessionHelper.Current.FinYear) >= 2017 && sectionID == 16 && (int)nonDedReason == 2)
                 {
-                    returnEnum = "LOWER/NO DEDUCTION ON ACCOUNT OF BUSINESS OF OPERATION OF CALL CENTRE";
+                    reasonText = "LOWER/NO DEDUCTION ON ACCOUNT OF BUSINESS OF OPERATION OF CALL CENTRE";
                 }
                 else
                 {
                     NonDeductionReasonForForm26 nonDedReasonForForm26 = ((NonDeductionReasonForForm26)nonDedReason);
-                    returnEnum = EnumToHumanReadable.StringFor(nonDedReasonForForm26);
+                    reasonText = EnumToHumanReadable.StringFor(nonDedReasonForForm26);
                 }
                 break;
             case FormType.Form27:
-                NonDeductionReasonForForm27 nonDedReason27 = ((NonDeductionReasonForForm27)nonDedReason);
-                returnEnum = EnumToHumanReadable.StringFor(nonDedReason27);
+                NonDeductionReasonForForm27 nonDedReasonForForm27 = ((NonDeductionReasonForForm27)nonDedReason);
+                reasonText = EnumToHumanReadable.StringFor(nonDedReasonForForm27);
                 break;
             case FormType.Form27E:
-                NonDeductionReasonForForm27E nonDedReasonForForm26E = ((NonDeductionReasonForForm27E)nonDedReason);
-                returnEnum = EnumToHumanReadable.StringFor(nonDedReasonForForm26E);
+                NonDeductionReasonForForm27E nonDedReasonForForm27E = ((NonDeductionReasonForForm27E)nonDedReason);
+                reasonText = EnumToHumanReadable.StringFor(nonDedReasonForForm27E);
                 break;
             // Form types not listed here give an empty string.
             default:
                 break;
         }
 
-        return returnEnum;
+        return reasonText;
     }
     private void LoadNonDeductionReason()
     {
@@ -391,7 +391,7 @@ public partial class Deduction_Deduction : BasePage,IRequiresSessionState,ICallb
                 result = result.Where(item => item.Value != (int)NonDeductionReasonForForm26.FISCS).ToList();
             }
             // LowerDeductionDueToBusiness appears only from quarter 2 of 2019 onward.
-            if (Common.ConvertToInt(SessionHelper.Current.FinYear) < 2019 || (Common.ConvertToInt(SessionHelper.Current.FinYear) == 2019 && (int)_quarter < 2)) //Remove LowerDeductionDueToBusiness reason
+            if (Common.ConvertToInt(SessionHelper.Current.FinYear) < 2019 || (Common.ConvertToInt(SessionHelper.Current.FinYear) == 2019 && _quarter < Quarter.Quarter2)) //Remove LowerDeductionDueToBusiness reason
             {
                 result = result.Where(item => item.Value != (int)NonDeductionReasonForForm26.LowerDeductionDueToBusiness).ToList();
             }

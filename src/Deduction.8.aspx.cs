@@ -99,7 +99,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         var toGetDetails = reportPayment[0];
 
         int paymentMode = toGetDetails.MODEOFPAYMENT;
-        decimal CONLIMIT = (decimal)0;
+        decimal CONLIMIT = 0;
         decimal conRate = 0, ITRate = 0;
         bool IsConLimitCrossed = false;
         bool IsThresholdCrossed = false;
@@ -159,7 +159,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
             // split, index 1 for the certificate case, and index 5 when the threshold is not
             // crossed. The certificate number is filled only for index 1.
             ddlNonDeductionReason.SelectedIndex = hdnIsValidPAN.Value != "1" ? 3 : (IsThresholdCrossed == true ? (hdnHasMultiplePayment.Value != "1" && IsConLimitCrossed == true ? 0 : 1) : 5);
-            txtAccNum.Text = toGetDetails.ACCOUNTNUMBER.Trim().ToString();
+            txtAccNum.Text = toGetDetails.ACCOUNTNUMBER.Trim();
             txtCode.Text = toGetDetails.IFSCCODE.Trim().ToUpper();
             txtBankBranchName.Text = toGetDetails.BRANCHNAME.Trim();
             txtRegNo.Text = toGetDetails.STREGNO.Trim();
@@ -435,7 +435,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
             txtCreditedDate.Text = DateTime.Now.ToString("dd/MM/yyyy");
             ddlNonDeductionReason.SelectedIndex = hdnIsValidPAN.Value != "1" ? 3 : (IsThresholdCrossed == true ? (hdnHasMultiplePayment.Value != "1" && IsConLimitCrossed == true ? 0 : 1) : 5);
-            txtAccNum.Text = toGetDetails.ACCOUNTNUMBER.Trim().ToString();
+            txtAccNum.Text = toGetDetails.ACCOUNTNUMBER.Trim();
             txtCode.Text = toGetDetails.IFSCCODE.Trim().ToUpper();
             txtBankBranchName.Text = toGetDetails.BRANCHNAME.Trim();
             txtRegNo.Text = toGetDetails.STREGNO.Trim();

@@ -56,8 +56,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             txtAccNum.Text = (tdsRate as NonEmployee).BenificiaryAccNo;
             txtCode.Text = (tdsRate as NonEmployee).IFSCCode;
             txtRegNo.Text = tdsRate.STRegNo;
-            // Both dates use dd/MM/yyyy. Check() splits txtCreditedDate on '/' and reads the parts
-            // as day, month and year, so that format has to stay.
+            // Both dates use dd/MM/yyyy. GetCreditedDateQuarter() splits txtCreditedDate on '/'
+            // and reads the parts as day, month and year, so that format has to stay.
             hdnCurrentDate.Value = DateTime.Now.ToString("dd/MM/yyyy");
             txtCreditedDate.Text = DateTime.Now.ToString("dd/MM/yyyy");
 
@@ -99,7 +99,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 // Amount of payment is the part left below the contract limit: |TaxRateLimit -
                 // (PaymentAmount + TDSMADE + IncludedAmount)|. With a limit of 30000, 20000
                 // already paid, 1000 TDS made and 4000 included, it is |30000 - 25000| = 5000.
-                // Lines 89 to 93 read this text back, so it has to be set first.
+                // The lines below read this text back, so it has to be set first.
                 txtAmountOfPayment.Text = Math.Abs(((tdsRate as NonEmployee).TaxRateLimit) - (tdsRate.PaymentAmount + tdsRate.TDSMADE + tdsRate.IncludedAmount)).ToString();
                 // The rest of this payment beyond that amount is kept as the extra payment. With
                 // ExcludeServiceTax 8000 and amount 5000 it is |8000 - 5000| = 3000.
@@ -112,8 +112,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 // 8000 * 800) = 500.
                 txtServiceTax.Text = (Math.Abs(Math.Round((Convert.ToDouble(txtAmountOfPayment.Text) /tdsRate.ExcludeServiceTax) * (tdsRate.ServiceTax)))).ToString();
                 // The part of the excluding-tax figure not covered by this deduction: |5000 -
-                // 8000| = 3000. Convert.ToInt32 works on this text because line 90 has already
-                // rounded the value to a whole number.
+                // 8000| = 3000. Convert.ToInt32 works on this text because txtExcludingTax was
+                // rounded to a whole number above.
                 hdnExcludeST.Value = Math.Abs(Math.Round(Convert.ToInt32(txtExcludingTax.Text) - tdsRate.ExcludeServiceTax)).ToString();
                 // The service tax not covered: |800 - 500| = 300. Empty text is read as 0.
                 hdnServiceTax.Value = Math.Abs(Math.Round(tdsRate.ServiceTax - Convert.ToInt32((txtServiceTax.Text == "") ? "0" : txtServiceTax.Text))).ToString();
@@ -204,10 +204,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             DateTime secondQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear), 9, 30);
             DateTime thirdQStart = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear), 10, 1);
             DateTime thirdQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear), 12, 31);
-            // Here fourthQEnd holds the start of the range and fourthQStart holds the end. Line
-            // 176 uses them in that order.
-            DateTime fourthQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 1, 1);
-            DateTime fourthQStart = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 3, 31);
+            DateTime fourthQStart = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 1, 1);
+            DateTime fourthQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 3, 31);
 
         if (tdsDate >= firstQStart && tdsDate <= firstQEnd)
         {
@@ -221,7 +219,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         {
             return 3;
         }
-        else if (tdsDate >= fourthQEnd && tdsDate <= fourthQStart)
+        else if (tdsDate >= fourthQStart && tdsDate <= fourthQEnd)
         {
             return 4;
         }
@@ -232,7 +230,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     }
 
     //This Method  returns the Quarter according to the Credited Date only
-    private int Check()
+    private int GetCreditedDateQuarter()
     {
        
             string[] crd = txtCreditedDate.Text.Split('/');
@@ -243,8 +241,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             DateTime secondQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear), 9, 30);
             DateTime thirdQStart = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear), 10, 1);
             DateTime thirdQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear), 12, 31);
-            DateTime fourthQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 1, 1);
-            DateTime fourthQStart = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 3, 31);
+            DateTime fourthQStart = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 1, 1);
+            DateTime fourthQEnd = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 3, 31);
 
         if (tdsDate >= firstQStart && tdsDate <= firstQEnd)
         {
@@ -282,8 +280,8 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     private void LoadRemittances()
     {
         DeductionFacade objFacade = new DeductionFacade();
-        DataTable dtCountries = objFacade.GetRemittances();
-        ddlNatureofRemittance.DataSource = dtCountries;
+        DataTable dtRemittances = objFacade.GetRemittances();
+        ddlNatureofRemittance.DataSource = dtRemittances;
         ddlNatureofRemittance.DataTextField = "PARTICULARS";
         ddlNatureofRemittance.DataValueField = "ID";
         ddlNatureofRemittance.DataBind();
@@ -475,7 +473,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
             // The new page size is stored before the page count is worked out, so the requested
             // page is clamped against the count for the new size.
-            selectedPageSize.Value = Convert.ToString(ddlGoTo.Text);
+            selectedPageSize.Value = ddlGoTo.Text;
             int pageSize = Convert.ToInt32(selectedPageSize.Value);
 
             int noOfPages = ((totalRowCount - (totalRowCount % pageSize)) / pageSize)
@@ -494,13 +492,12 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             }
 
          
-            // A page past the end is clamped to the last page. The assignment inside the condition
-            // also changes pageIndex.
-            int txtPageIndex = (pageIndex > noOfPages) ? pageIndex = noOfPages : pageIndex;
-            selectedPageIndex.Value = txtPageIndex.ToString();
-            LoadDeductions(txtPageIndex, pageSize);
-            txtGoToPage.Text = txtPageIndex.ToString();
-            UpdateStatus(txtPageIndex, totalRowCount, pageSize);
+            // A page past the end is clamped to the last page.
+            int targetPageIndex = (pageIndex > noOfPages) ? noOfPages : pageIndex;
+            selectedPageIndex.Value = targetPageIndex.ToString();
+            LoadDeductions(targetPageIndex, pageSize);
+            txtGoToPage.Text = targetPageIndex.ToString();
+            UpdateStatus(targetPageIndex, totalRowCount, pageSize);
             ClearAllControls();
             ClearBranchInputControls();
             CheckLicenseForIB();
@@ -529,8 +526,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 }
             }
             int pageSize = Convert.ToInt32(selectedPageSize.Value);
-            // The 5 is always overwritten by TryParse, which sets pageIndex to 0 when it fails.
-            int pageIndex = 5;
+            int pageIndex;
 
             // Text that is not a number is put back to the current page.
             if (!int.TryParse(txtGoToPage.Text, out pageIndex))
@@ -548,10 +544,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             int noOfPages = ((totalRowCount - (totalRowCount % pageSize)) / pageSize)
                 + ((totalRowCount % pageSize) > 0 ? 1 : 0);
 
-            int txtPageIndex = (pageIndex > noOfPages) ? pageIndex = noOfPages : pageIndex;
-            selectedPageIndex.Value = txtPageIndex.ToString();
-            LoadDeductions(txtPageIndex, pageSize);
-            UpdateStatus(txtPageIndex, totalRowCount, pageSize);
+            int targetPageIndex = (pageIndex > noOfPages) ? noOfPages : pageIndex;
+            selectedPageIndex.Value = targetPageIndex.ToString();
+            LoadDeductions(targetPageIndex, pageSize);
+            UpdateStatus(targetPageIndex, totalRowCount, pageSize);
             ClearAllControls();
             ClearBranchInputControls();
             CheckLicenseForIB();
@@ -807,7 +803,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         rowAccNo.Visible = false;
         // The page size is stored before the page count is worked out, so a smaller page count
         // clamps the requested page.
-        hdnBranchInputPageSize.Value = Convert.ToString(ddlBranchInputGoTo.Text);
+        hdnBranchInputPageSize.Value = ddlBranchInputGoTo.Text;
         int pageSize = Convert.ToInt32(hdnBranchInputPageSize.Value);
 
         int totalRecords = GetBranchInputDetailsCount();
@@ -825,14 +821,14 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         }
 
         // A page past the end is clamped to the last page.
-        int txtPageIndex = (pageIndex > noOfPages) ? pageIndex = noOfPages : pageIndex;
+        int targetPageIndex = (pageIndex > noOfPages) ? noOfPages : pageIndex;
         
-        hdnBranchInputPageIndex.Value = txtPageIndex.ToString();
+        hdnBranchInputPageIndex.Value = targetPageIndex.ToString();
         // The page and size are read back from the hidden fields that were just written, so they
         // match the values stored for the next postback.
         LoadBranchInputDetails(System.Convert.ToInt32(hdnBranchInputPageIndex.Value), System.Convert.ToInt32(hdnBranchInputPageSize.Value));
-        txtBranchInputGoTo.Text = txtPageIndex.ToString();
-        UpdateBranchInputStatus(txtPageIndex, totalRecords, pageSize);
+        txtBranchInputGoTo.Text = targetPageIndex.ToString();
+        UpdateBranchInputStatus(targetPageIndex, totalRecords, pageSize);
         if (hoBranchID == VendorBranchID)
         {
             hoBranchID = 0;
@@ -847,7 +843,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
     protected void txtBranchInputGoTo_TextChanged(object sender, EventArgs e)
     {
         int pageSize = Convert.ToInt32(hdnBranchInputPageSize.Value);
-        int pageIndex = 5;
+        int pageIndex;
         if (isVendorClick && IsSYNORO && VendorBranchID != SessionHelper.Current.SelectedBranchID)
         {
             hoBranchID = VendorBranchID;
@@ -878,10 +874,10 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         int totalRecords = GetBranchInputDetailsCount();
         int noOfPages = ((totalRecords - (totalRecords % pageSize)) / pageSize) + ((totalRecords % pageSize) > 0 ? 1 : 0);
         // A page past the end is clamped to the last page before it is stored and loaded.
-        int txtPageIndex = (pageIndex > noOfPages) ? pageIndex = noOfPages : pageIndex;
-        hdnBranchInputPageIndex.Value = txtPageIndex.ToString();
-        LoadBranchInputDetails(txtPageIndex, pageSize);
-        UpdateBranchInputStatus(txtPageIndex, totalRecords, pageSize);
+        int targetPageIndex = (pageIndex > noOfPages) ? noOfPages : pageIndex;
+        hdnBranchInputPageIndex.Value = targetPageIndex.ToString();
+        LoadBranchInputDetails(targetPageIndex, pageSize);
+        UpdateBranchInputStatus(targetPageIndex, totalRecords, pageSize);
         if (hoBranchID == VendorBranchID)
         {
             hoBranchID = 0;

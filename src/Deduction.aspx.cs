@@ -15,7 +15,6 @@ using Jalsano.TDS.BusinessObjects;
 using System.Drawing;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.GZip;
-using System.Web.UI.WebControls.WebParts;
 using Jalsano.WebLicense;
 using System.Data.OleDb;
 
@@ -66,9 +65,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
         //Fetch header row details.
         branch = new CompanyFacade().GetCompanyBranchesDetail();
         formType = Decrypt_Query_String_Master(Request.QueryString["Form"]);
-        string _quarter = Decrypt_Query_String_Master(Request.QueryString["Quarter"]);
+        string quarterName = Decrypt_Query_String_Master(Request.QueryString["Quarter"]);
         string BranchType = Decrypt_Query_String_Master(Request.QueryString["ID"]);
-        if (formType != null && _quarter != null)
+        if (formType != null && quarterName != null)
         {
             switch (formType)
             {
@@ -85,7 +84,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     _formType = Jalsano.Framework.FormType.Form27E;
                     break;
             }
-            switch (_quarter)
+            switch (quarterName)
             {
                 case "Quarter1":
                     this._quarter = Jalsano.Framework.Quarter.Quarter1;
@@ -147,11 +146,11 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     {
                         cgBranchID = branch[branch.FindIndex(item => item.Code == CGBranchCode)].ID;
                     }
-                    for (int branchcode = 0; branchcode < OtherBranchCode.Count(); branchcode++)
+                    for (int codeIndex = 0; codeIndex < OtherBranchCode.Count(); codeIndex++)
                     {
-                        if (branch.FindIndex(item => item.Code == OtherBranchCode[branchcode]) != -1)
+                        if (branch.FindIndex(item => item.Code == OtherBranchCode[codeIndex]) != -1)
                         {
-                            otherBranchID = branch[branch.FindIndex(item => item.Code == OtherBranchCode[branchcode])].ID;
+                            otherBranchID = branch[branch.FindIndex(item => item.Code == OtherBranchCode[codeIndex])].ID;
                             if (otherBranchID == SessionHelper.Current.SelectedBranchID)
                             {
                                 break;
@@ -187,11 +186,11 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                     {
                         cgBranchID = branch[branch.FindIndex(item => item.Code == CGBranchCode)].ID;
                     }
-                    for (int branchcode = 0; branchcode < OtherBranchCode.Count(); branchcode++)
+                    for (int codeIndex = 0; codeIndex < OtherBranchCode.Count(); codeIndex++)
                     {
-                        if (branch.FindIndex(item => item.Code == OtherBranchCode[branchcode]) != -1)
+                        if (branch.FindIndex(item => item.Code == OtherBranchCode[codeIndex]) != -1)
                         {
-                            otherBranchID = branch[branch.FindIndex(item => item.Code == OtherBranchCode[branchcode])].ID;
+                            otherBranchID = branch[branch.FindIndex(item => item.Code == OtherBranchCode[codeIndex])].ID;
                             if (otherBranchID == SessionHelper.Current.SelectedBranchID)
                             {
                                 break;
@@ -395,7 +394,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
 
             CheckeReturnStatus();
             string panelHeader = rowNote.Visible == true ? "  Deduction Details (Staff Pensioner)" : "  Deduction Details";
-            Master.PanelHeader = formType + "Q -> " + _quarter + " ->" + (_formType == Jalsano.Framework.FormType.Form27E ? " Collection Details" : (BranchType == "1" ? "  Staff Deduction Details" : (BranchType == "2" ? "  Other Pensioner Deduction Details" : panelHeader)));
+            Master.PanelHeader = formType + "Q -> " + quarterName + " ->" + (_formType == Jalsano.Framework.FormType.Form27E ? " Collection Details" : (BranchType == "1" ? "  Staff Deduction Details" : (BranchType == "2" ? "  Other Pensioner Deduction Details" : panelHeader)));
             chkEdit.Attributes.Add("OnClick", "EnableDisableControls(1)");
             switch (_formType)
             {
@@ -492,7 +491,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
             selectedPageSize.Value = "10";
             PrepareAutoCompleteParameterList();
             LoadSection();
-            UpdateStatus(1, totalRowCount, Int32.Parse("10", System.Globalization.NumberStyles.AllowThousands));
+            UpdateStatus(1, totalRowCount, 10);
             ClearAllControls();
             DefaultSettings objDftSettings = new DefaultSettingsFacade().GetDefaultSettings();
             if (objDftSettings != null)
@@ -523,7 +522,7 @@ public partial class Deduction_Deduction : BasePage, System.Web.SessionState.IRe
                 lblPPNote.Visible = true;
                 lblPPNote.Text = "Note:Data can only be viewed. Quarter has locked in Bulk challan";
             }
-            hdnDeductorStatus.Value = new DeductorFacade().GetDeductorDetail(Common.ConvertToInt(Convert.ToInt32(SessionHelper.Current.SelectedBranchID)), (int)_formType, (Quarter)this._quarter).StatusID.ToString();
+            hdnDeductorStatus.Value = new DeductorFacade().GetDeductorDetail(Convert.ToInt32(SessionHelper.Current.SelectedBranchID), (int)_formType, this._quarter).StatusID.ToString();
             this.IsQuarterLocked();
             if (Common.ConvertToInt(SessionHelper.Current.FinYear)>2012)
             {

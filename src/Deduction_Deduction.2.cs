@@ -264,7 +264,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
 
         // Common.DefaultDate marks a missing date and is shown as an empty string instead of a
         // formatted date.
-        var temp = (from input in branchInputList select new
+        var branchInputRows = (from input in branchInputList select new
         {
             ID = input.ID,
             CreatedDate = input.CreatedOn == Common.DefaultDate ? "" : input.CreatedOn.ToString("dd/MM/yyyy"),
@@ -280,10 +280,10 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
             SectionID = input.SectionID
         });
 
-        repeaterBranchInput.DataSource = temp;
+        repeaterBranchInput.DataSource = branchInputRows;
         repeaterBranchInput.DataBind();
         // Fewer than 5 rows gets the shorter panel so the list does not leave a large empty area.
-        if (temp.Count() < 5)
+        if (branchInputRows.Count() < 5)
             pnlBranchInput.Height = 250;
         else
             pnlBranchInput.Height = 335;
@@ -316,7 +316,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         }).ToList();
 
         // Assumes the second table holds at least one row; an empty table throws here.
-        var temp = payments[0];
+        var firstPayment = payments[0];
 
         DateTime validFrom = payments.Select(item => item.VALIDFROM).First();
         DateTime validTo = payments.Select(item => item.VALIDTO).First();
@@ -324,10 +324,10 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         // Only payments dated within the first payment row's VALIDFROM..VALIDTO (both ends
         // inclusive) count toward the running contract total.
         decimal contractLimit = (deductions.AsEnumerable().Where(item => item.Field<DateTime>("PAYMENTDATE") >= validFrom && item.Field<DateTime>("PAYMENTDATE") <= validTo).Sum(item => item.Field<decimal>("TOTALPAYMENT")));
-        decimal paymentLimit = temp.CONLIMIT;
-        decimal paymentAmount = temp.PAYMENTAMOUNT;
-        int tdsOption = temp.COUNTID;
-        hdnSur.Value = Convert.ToString(temp.SURCHARGERATE);
+        decimal paymentLimit = firstPayment.CONLIMIT;
+        decimal paymentAmount = firstPayment.PAYMENTAMOUNT;
+        int tdsOption = firstPayment.COUNTID;
+        hdnSur.Value = Convert.ToString(firstPayment.SURCHARGERATE);
         // Both tables are kept in ViewState so the follow-up step can reuse them after the confirm
         // round trip without querying again.
         ViewState["selectPayment"] = detailsDataSet.Tables[1];

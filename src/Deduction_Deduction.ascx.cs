@@ -51,7 +51,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         deduction.Surcharge = Common.ConvertToDouble(txtSurchargeAmount.Text);
         deduction.EducationCessRate = Common.ConvertToDouble(txtEduCessRate.Text);
         deduction.EducationCess = Common.ConvertToDouble(txtEduCessAmount.Text);
-        deduction.IsTaxInfoEditable = Common.ConvertToBoolean(chkEdit.Checked);
+        deduction.IsTaxInfoEditable = chkEdit.Checked;
         deduction.TaxDeducted = Common.ConvertToDouble(txtTaxDeducted.Text);
         deduction.DeductedDate = Common.ConvertToDateTime(txtTaxDedDate.Text);
         deduction.OriginalIncomeTax = Common.ConvertToDouble(txtIncomeTaxAmount.Text);
@@ -66,7 +66,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
         {
             deduction.IncomeTaxRate = Common.ConvertToDouble(txtITRate.Text);
             deduction.TaxDeductedRate = Common.ConvertToDouble(txtTaxDeductedRate.Text);
-            deduction.BookEntry = Common.ConvertToBoolean(chkBookEntry.Checked);
+            deduction.BookEntry = chkBookEntry.Checked;
         }
         if (_formType == FormType.Form27)
         {
@@ -82,14 +82,14 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
             deduction.ValueOfPurchase = Common.ConvertToDouble(txtTotalValueOfPurchase.Text);
             if (Convert.ToInt32(SessionHelper.Current.FinYear) >= 2017)
             {
-                deduction.Remarks1 = ddlDedNonRes.SelectedValue.ToString();
-                deduction.Remarks3 = ddlDedPerEstaIndia.SelectedValue.ToString();
+                deduction.Remarks1 = ddlDedNonRes.SelectedValue;
+                deduction.Remarks3 = ddlDedPerEstaIndia.SelectedValue;
             }            
 
         }
         deduction.UTN = "";
 
-        deduction.EntryType = 1;
+        deduction.EntryType = (int)EntryType.ManualEntry;
         if (IsChallanAvailable == false)
         {
             deduction.BranchId = SessionHelper.Current.ParentBranchID;
@@ -126,7 +126,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
                 string newDeducteeID = new DeductionFacade().GetNewDeducteeID(branchID, deduction.DeducteeID, deduction.DeductionID, hoBranchID, (int)_formType);
                 string[] split = newDeducteeID.Split('-');
                 deduction.BranchId = Convert.ToInt32(split[0]);
-                hdnNewBranchIDAB.Value = Convert.ToString(split[0]);
+                hdnNewBranchIDAB.Value = split[0];
                 deduction.DeducteeID = Convert.ToInt32(split[1]);
                 deduction.RTBranchID = deduction.DeductionID == -1 ? branchID : deduction.RTBranchID;
             }
@@ -135,7 +135,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
                 string newDeducteeID = new DeductionFacade().GetNewDeducteeID(branchID, deduction.DeducteeID, deduction.DeductionID, hoBranchID, (int)_formType);
                 string[] split = newDeducteeID.Split('-');
                 deduction.BranchId = Convert.ToInt32(split[0]);
-                hdnNewBranchIDAB.Value = Convert.ToString(split[0]);
+                hdnNewBranchIDAB.Value = split[0];
                 deduction.DeducteeID = Convert.ToInt32(split[1]);
                 deduction.RTBranchID = deduction.DeductionID == -1 ? branchID : deduction.RTBranchID;
             }
@@ -145,7 +145,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
             deduction.RTBranchID = deduction.DeductionID == -1 ? branchID : deduction.RTBranchID;
         }
 
-        int[] tempInt = new int[2];
+        int[] newDeductionIDs = new int[2];
 
         if (hdnHasMultiplePayment.Value == "1")
         {
@@ -154,8 +154,8 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
                 hdnNonDedReason.Value = "3";
             }
 
-            tempInt = new DeductionFacade().SaveDeductionDetail(deduction, Convert.ToDouble(txtPaymentMade.Text), Convert.ToDouble(txtRate.Text), Convert.ToDouble(txtRateAmount.Text), Convert.ToDouble(hdnExcludeST.Value), Convert.ToDouble(hdnServiceTax.Value), Convert.ToInt32(hdnNonDedReason.Value), Convert.ToDateTime(txtTaxDedDate.Text.Trim() == string.Empty ? txtCreditedDate.Text.Trim() : txtTaxDedDate.Text.Trim()), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(hdnIsSecDeductionsIncluded.Value) == 1, true, Common.ConvertToDouble(txtSecSurchargeRate.Text), Common.ConvertToDouble(txtSecSurchargeAmount.Text), Common.ConvertToDouble(txtSecEduCessRate.Text), Common.ConvertToDouble(txtSecEduCessAmount.Text), Common.ConvertToDouble(txtSecTaxDeducted.Text), Common.ConvertToDouble(txtSecTaxDeductedRate.Text));
-            foreach (int i in tempInt)
+            newDeductionIDs = new DeductionFacade().SaveDeductionDetail(deduction, Convert.ToDouble(txtPaymentMade.Text), Convert.ToDouble(txtRate.Text), Convert.ToDouble(txtRateAmount.Text), Convert.ToDouble(hdnExcludeST.Value), Convert.ToDouble(hdnServiceTax.Value), Convert.ToInt32(hdnNonDedReason.Value), Convert.ToDateTime(txtTaxDedDate.Text.Trim() == string.Empty ? txtCreditedDate.Text.Trim() : txtTaxDedDate.Text.Trim()), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(hdnIsSecDeductionsIncluded.Value) == 1, true, Common.ConvertToDouble(txtSecSurchargeRate.Text), Common.ConvertToDouble(txtSecSurchargeAmount.Text), Common.ConvertToDouble(txtSecEduCessRate.Text), Common.ConvertToDouble(txtSecEduCessAmount.Text), Common.ConvertToDouble(txtSecTaxDeducted.Text), Common.ConvertToDouble(txtSecTaxDeductedRate.Text));
+            foreach (int i in newDeductionIDs)
             {
                 returnValue = returnValue + "," + i;
             }
@@ -183,7 +183,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
                 }
                 if (ddlQuarter.SelectedIndex > 0 && txtChallanSlNo.Text != string.Empty)
                 {
-                    int returnVal = -1;
+                    int linkID = -1;
                     //Save the Link
                     List<DeductionLink> deductinLinks = new List<DeductionLink>();
                     deductinLinks.Add(new DeductionLink
@@ -198,7 +198,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
                         Challan = new ChallanFacade().GetChallanDetail(Common.ConvertToInt(hdnChallanID.Value)),
                         DeductionLinks = deductinLinks
                     };
-                    new ChallanDeductionLinkFacade().Link(challanDeductionLink, returnVal);
+                    new ChallanDeductionLinkFacade().Link(challanDeductionLink, linkID);
                 }
             }
         }
@@ -243,16 +243,16 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
     private void DeleteDeductionDetailOnPartPaymentID(int deleteBranchID = 0)
     {
         deleteBranchID = deleteBranchID == 0 ? actualBranchIdInDeduction : deleteBranchID;
-        bool bQuarterlock = false;
+        bool isQuarterOpen = false;
         bool byPassEntries = false;
         try
         {
             if (new DeductionFacade().IsDeductionUsed(Common.ConvertToInt(hdnPartPaymentID.Value), deleteBranchID, (int)_formType, (int)_quarter) == false)
             {
-                bQuarterlock = !new ChallanFacade().LockUnlock(deleteBranchID, (int)_formType, (int)_quarter);
+                isQuarterOpen = !new ChallanFacade().LockUnlock(deleteBranchID, (int)_formType, (int)_quarter);
                 byPassEntries = isKB && SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin == false ? new F005_ImportFacade().CheckEntryType(deleteBranchID, (int)_formType, (int)_quarter, Common.ConvertToInt(hdnPartPaymentID.Value)) : false;
                 
-                if (bQuarterlock)
+                if (isQuarterOpen)
                 {
                     if (byPassEntries == false)
                     {
@@ -265,8 +265,7 @@ public partial class Deduction_Deduction : Jalsano.TDS.Web.BasePage, IRequiresSe
                             ViewState["paidamt"] = deductionDetail.OriginalPaymentMade;
                             ViewState["paiddate"] = deductionDetail.PaymentDate.ToString("dd/MM/yyyy");
                             ViewState["tdsamt"] = deductionDetail.OriginalTaxDeducted;
-                            string dt = "01/01/0001 12:00:00 AM";
-                            if (deductionDetail.DeductedDate == Convert.ToDateTime(dt))
+                            if (deductionDetail.DeductedDate == Common.DefaultDate)
                             {
                                 ViewState["tdsdate"] = "";
                             }

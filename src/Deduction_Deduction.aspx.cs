@@ -51,9 +51,9 @@ public partial class Deduction_Deduction : BasePage, System.Web.UI.ICallbackEven
         // run.
         if (e != null)
         {
-            // The same index is assigned twice; the quarter always returns to its first entry,
-            // which is why the challan fields below are cleared with it.
-            this.ddlQuarter.SelectedIndex = this.ddlQuarter.SelectedIndex = 0;
+            // The quarter always returns to its first entry, which is why the challan fields below
+            // are cleared with it.
+            this.ddlQuarter.SelectedIndex = 0;
             this.hdnChallanID.Value = "-1";
             this.txtChallanSlNo.Text = string.Empty;
             this.txtChallanNo.Text = string.Empty;

@@ -22,11 +22,11 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
     protected void rptrDeduction_ItemCommand(object source, RepeaterCommandEventArgs e)
     {
         #region Disable Paste
-        string s_allowpaste = "";
+        string correctionRequest = "";
         if (ConfigurationManager.AppSettings["CorrectionRequest"] != null)
         {
-            s_allowpaste = ConfigurationManager.AppSettings["CorrectionRequest"];
-            if (s_allowpaste != "0" && !SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && lblNote.Text != "")
+            correctionRequest = ConfigurationManager.AppSettings["CorrectionRequest"];
+            if (correctionRequest != "0" && !SessionHelper.Current.AuthenticationService.AuthenticatedUser.IsSuperAdmin && lblNote.Text != "")
             {
                 rowCorrRequest.Visible = true;
                 hdnCustReferenceNo.Value = "";
@@ -43,7 +43,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
         {
             if (Common.ConvertToInt(e.CommandArgument) > 0)
             {
-                hdnPartPaymentID.Value = Convert.ToString(e.CommandArgument.ToString());
+                hdnPartPaymentID.Value = e.CommandArgument.ToString();
                 // An empty value is stored as "-1". The guard above already requires a positive
                 // argument, so the ID is a positive number.
                 hdnPartPaymentID.Value = (hdnPartPaymentID.Value == "") ? "-1" : hdnPartPaymentID.Value;
@@ -77,7 +77,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         // The hidden part-payment ID is replaced with the ID from the loaded
                         // record, so a later save or delete uses the stored value.
                         hdnPartPaymentID.Value = deduction.PartPaymentID.ToString();
-                        if (s_allowpaste != "0" && ConfigurationManager.AppSettings["CorrectionRequest"] != null)
+                        if (correctionRequest != "0" && ConfigurationManager.AppSettings["CorrectionRequest"] != null)
                         {
                             hdnCustReferenceNo.Value = new DeductionFacade().GetCustReferenceNo(deduction.DeducteeID);
                         }
@@ -88,7 +88,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                             if (deduction != null)
                             {
                                 string BranchCode = new DeductionFacade().GetRTBranchCode(deduction.DeductionID);
-                                String BranchMessage = (deduction.EntryType == 1) ? "manually entered." : "imported record.";
+                                String BranchMessage = (deduction.EntryType == (int)EntryType.ManualEntry) ? "manually entered." : "imported record.";
 
                                 // A non-empty RT branch code means the amendment came from RT.
                                 // Only a note is shown here; no field is locked by this block.
@@ -234,7 +234,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                                             AdditionalAcInfo.Visible = true;
                                             SubAdditionalAcInfo.Visible = false;
 
-                                            lblCustomerIDHead.Text = "TDS Acc No. : "; ;
+                                            lblCustomerIDHead.Text = "TDS Acc No. : ";
                                             lblCustomerID.Text = deduction.TRANSACTIONSEQNO.ToString();
                                         }
                                         else
@@ -364,7 +364,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                             // ChallanPaidDate is a string, so it is compared with the default date
                             // in dd/MM/yyyy form.
                             txtChallanDate.Text = (deduction.ChallanPaidDate == Common.DefaultDate.ToString("dd/MM/yyyy")) ? string.Empty : deduction.ChallanPaidDate;
-                            txtTotalAmount.Text = (deduction.ChallanTotal.ToString() == "0") ? "" : Convert.ToString(deduction.ChallanTotal); ;
+                            txtTotalAmount.Text = (deduction.ChallanTotal.ToString() == "0") ? "" : Convert.ToString(deduction.ChallanTotal);
                             ddlQuarter.Enabled = true;
                             // The challan serial number is editable only when a deduction-challan
                             // link exists.
@@ -374,8 +374,8 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         else
                         {
                             // For a part-payment deduction the challan quarter follows the current
-                            // return quarter. Line 391 later resets it to index 0 for the same
-                            // case, so that final value is what the user sees.
+                            // return quarter. The HasPartPaymentDetail branch further down later resets
+                            // it to index 0 for the same case, so that final value is what the user sees.
                             ddlQuarter.SelectedIndex = (_quarter == Quarter.Quarter1) ? 1 : (_quarter == Quarter.Quarter2) ? 2 : (_quarter == Quarter.Quarter3) ? 3 : (_quarter == Quarter.Quarter4) ? 4 : 0;
                             txtChallanSlNo.Text = string.Empty;
                             txtChallanNo.Text = string.Empty;
@@ -619,7 +619,7 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                         }
 
                         #region ID 22
-                        Jalsano.TDS.BusinessObjects.TaxSections rc = new Jalsano.TDS.BusinessObjects.TaxSections();
+                        Jalsano.TDS.BusinessObjects.TaxSections bglSection = new Jalsano.TDS.BusinessObjects.TaxSections();
                         if (hdnIsFENNORIX.Value == "1")
                         {
                             if (_formType == FormType.Form26 || _formType == FormType.Form27)
@@ -627,13 +627,13 @@ public partial class Deduction_Deduction : BasePage, IRequiresSessionState, ICal
                                 // Entry type 4 rows keep their section fixed and show the section
                                 // name. Other rows look up the BGL code description and remember
                                 // its ID.
-                                if (deduction.EntryType != 4)
+                                if (deduction.EntryType != (int)EntryType.Import)
                                 {
-                                    ddlSection.Enabled = ddlSection.Enabled = true;
-                                    rc = new TDSRateFacade().GetSectionNameFENNORIX(Common.ConvertToInt(deduction.BGLCodeID.ToString()));
+                                    ddlSection.Enabled = true;
+                                    bglSection = new TDSRateFacade().GetSectionNameFENNORIX(Common.ConvertToInt(deduction.BGLCodeID.ToString()));
 
                                     lblBGLCodeDescription.Text = "Description"; //Added on 24-11-2012
-                                    lblBGLCode.Text = rc.Description;
+                                    lblBGLCode.Text = bglSection.Description;
                                     hdnBGLCodeID.Value = deduction.BGLCodeID.ToString();
                                 }
                                 else

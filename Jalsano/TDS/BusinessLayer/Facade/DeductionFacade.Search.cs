@@ -43,7 +43,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                   AND (@uniqueref = '' OR d.uniquereferenceno = @uniqueref)
                   AND (@panref = '' OR e.panreference = @panref)";
 
-        /// <summary>The parameters of SearchWhere. The name comes with its quotes doubled (RemoveSpecialCharater).</summary>
+        /// <summary>The parameters of SearchWhere. The name comes with its quotes doubled (EscapeSingleQuotes).</summary>
         private static object[] SearchParameters(int branchID, int formType, int quarter, bool showLowerBranches, int serialNo, string name, int panStatus, string sections, double amountFrom, double amountTo, DateTime paidFrom, DateTime paidTo, double taxFrom, double taxTo, DateTime taxDateFrom, DateTime taxDateTo, int nonDeductionReason, string referenceNo, int entryType, bool abConcept, int hoBranchID, bool isZoClick, string rtBranchCode, string accountNo, string uniqueReferenceNo, string panReferenceNo)
         {
             return new object[]
