@@ -1,5 +1,5 @@
 // Stand-in for ADODB, the ActiveX Data Objects COM interop library, which no package registry
-// here serves. It holds only the types and members that src/Deduction.6.aspx.cs calls (in
+// here serves. It holds only the types and members that src/Deduction.Reports.aspx.cs calls (in
 // TranslateType and ConvertToRecordset). The recordset is disconnected: it keeps its fields and
 // rows in memory, and Fields[i].Value reads and writes the current row.
 using System;

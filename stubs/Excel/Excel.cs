@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Office.Interop.Excel, the Excel COM interop library, which no package
-// registry here serves. It holds only the types and members that src/Deduction.6.aspx.cs calls
+// registry here serves. It holds only the types and members that src/Deduction.Reports.aspx.cs calls
 // (in WriteToExcel, which nothing calls). No Excel exists on this host, so ApplicationClass
 // cannot be created and every other member throws NotSupportedException as well.
 using System;
